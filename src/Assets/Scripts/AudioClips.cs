@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AudioClips : MonoBehaviour {
+
+	public AudioClip[] clips;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FixRotation2d : MonoBehaviour {
+	void FixedUpdate () {
+		rigidbody.rotation = Quaternion.Euler(new Vector3(rigidbody.rotation.x,0,0));
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class HTMLLoaderWithLevelObject : HTMLLoader {
+	public LevelObject levelObj = null;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class HTMLLoaderWithUserID : HTMLLoader {
+	public string userID = string.Empty;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AnimalSounds : MonoBehaviour {
+    public AudioClip[] screamClipsSnuggle;
+    public AudioClip[] babyScreamClipsSnuggle;
+}
