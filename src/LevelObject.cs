@@ -21,7 +21,7 @@ public class LevelObject {
 	private string leaderboardName = string.Empty;
 	private string initialDateSubmittedStr;
 	private string id;
-	private string userID;
+	private string userID = UserObject.NO_USER_ID;
 	private string username;
 	private string data = string.Empty;
 	private string name;
@@ -56,7 +56,7 @@ public class LevelObject {
 		if(medalList == null || medalList.Count < NUM_OF_MEDALS){
 			medals = new List<MedalObject>(NUM_OF_MEDALS);
 			for(int i=0; i < NUM_OF_MEDALS; i++){
-				medals.Add(new MedalObject(i+1, 0, 0));
+				medals.Add(new MedalObject(i, 0, 0));
 			}
 		}else{
 			medals = medalList;

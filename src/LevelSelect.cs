@@ -1173,11 +1173,11 @@ public class LevelSelect : MonoBehaviour
 		if (!IsMyBuckets || SelectedLevelObject == null) return;
 		if (SelectedLevelObject.Status == LevelObject.StatusType.Unsubmitted)	
 		{
-			GUIDialogs.Singleton.EnableModalDialog("Delete?", "Are you sure you want to delete this level?", true, DoDeleteLevel);
+			GUIDialogs.Singleton.EnableModalDialog("Delete?", "Are you sure you want to delete this level?", true, DoDeleteLevel, null);
 		}
 		else if (SelectedLevelObject.Status == LevelObject.StatusType.SubmittedWithLocalChanges)
 		{
-			GUIDialogs.Singleton.EnableModalDialog("Discard Changes?", "Are you sure you want to discard changes made since submitting?", true, DoDeleteLevel);	
+			GUIDialogs.Singleton.EnableModalDialog("Discard Changes?", "Are you sure you want to discard changes made since submitting?", true, DoDeleteLevel, null);	
 		}
 		else if (SelectedLevelObject.Status == LevelObject.StatusType.Submitted)
 		{
@@ -1230,7 +1230,7 @@ public class LevelSelect : MonoBehaviour
 		TextAsset bucketText = (Resources.Load(fileToOpen, typeof(TextAsset)) as TextAsset);
 		MemoryStream memoryStream = new MemoryStream(bucketText.bytes);
 
-		XmlTextReader reader = (XmlTextReader)XmlReader.Create(memoryStream);
+		XmlTextReader reader = new XmlTextReader(memoryStream);
 		
 		while (reader.Read())
 		{

@@ -221,7 +221,7 @@ public class LocalStorage : MonoBehaviour {
 		
 		numMedals = int.Parse(PlayerPrefs.GetString(keyStart + NUM_OF_MEDALS_KEY));
 		for(int i=0; i < numMedals; i++){
-			medals.Add(new MedalObject(i+1,
+			medals.Add(new MedalObject(i,
 					int.Parse(PlayerPrefs.GetString(keyStart + MEDAL_KEY_START + (i+1) + MEDAL_CARGO_KEY)),
 					int.Parse(PlayerPrefs.GetString(keyStart + MEDAL_KEY_START + (i+1) + MEDAL_TIME_KEY))));
 		}

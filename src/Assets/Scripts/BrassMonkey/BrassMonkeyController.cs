@@ -43,7 +43,11 @@ public class BrassMonkeyController : MonoBehaviour
 	}
 	
 	public void Initialize() {
-  
+		if (Application.platform != RuntimePlatform.IPhonePlayer) return;	// the native plugin is on iOS only
+		BMSetupBrassMonkey();
+		EnableBrassMonkey();
+		StartCoroutine(CheckRoutine());
+		StartCoroutine(GetString());
 	}
 	
 	System.Collections.IEnumerator CheckRoutine () {
@@ -90,7 +94,7 @@ public class BrassMonkeyController : MonoBehaviour
 	}
 	
 	public void Disconnect () {
-		
+		if (Application.platform == RuntimePlatform.IPhonePlayer) DisableBrassMonkey();
 	}
 	#endregion Connect/Disconnect
 	
@@ -132,7 +136,7 @@ public class BrassMonkeyController : MonoBehaviour
 	}
 	
 	public void SendString(string str) {
-		
+		if (Application.platform == RuntimePlatform.IPhonePlayer) BMSendString(str);
 	}
 	#endregion Get/Send String
 	

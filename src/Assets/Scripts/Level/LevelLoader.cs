@@ -72,20 +72,20 @@ public class LevelLoader
         switch(medalName)
         {
           case "bronze":
-            medals.Add(new MedalObject(MedalObject.MedalTypes.Bronze, cargo, time));
+            medals.Add(new MedalObject((int)MedalObject.MedalIDs.Bronze, cargo, time));
             break;
           case "silver":
-            medals.Add(new MedalObject(MedalObject.MedalTypes.Silver, cargo, time));
+            medals.Add(new MedalObject((int)MedalObject.MedalIDs.Silver, cargo, time));
             break;
           case "gold":
-            medals.Add(new MedalObject(MedalObject.MedalTypes.Gold, cargo, time));
+            medals.Add(new MedalObject((int)MedalObject.MedalIDs.Gold, cargo, time));
             break;
           case "visa":
             time = int.MaxValue;
-            medals.Add(new MedalObject(MedalObject.MedalTypes.Visa, cargo, time));
+            medals.Add(new MedalObject((int)MedalObject.MedalIDs.Visa, cargo, time));
             break;
           case "smuggler":
-            medals.Add(new MedalObject(MedalObject.MedalTypes.Smuggler, cargo, time));
+            medals.Add(new MedalObject((int)MedalObject.MedalIDs.Smuggler, cargo, time));
             break;
         }
       }
@@ -289,7 +289,7 @@ public class LevelLoader
     }
     
     StringReader theReader = new StringReader(level.Data);
-    XmlTextReader xmlReader = (XmlTextReader)XmlTextReader.Create(theReader);
+    XmlTextReader xmlReader = new XmlTextReader(theReader);
     
     while(xmlReader.Read())
     {

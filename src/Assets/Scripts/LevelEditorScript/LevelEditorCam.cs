@@ -99,7 +99,7 @@ public class LevelEditorCam : MonoBehaviour {
 			return;
 		}
 		
-		movementAllowed = LevelEditor.singleton.enabled && (LevelEditor.singleton.state == LevelEditor.LevelEditorState.Editing) && !LevelEditor.singleton.downClickedOnHUD;
+		movementAllowed = LevelEditor.singleton.enabled && (LevelEditor.singleton.state == LevelEditor.States.none) && !LevelEditor.singleton.downClickedOnHUD;
 		
 		if (Input.touchCount == 2 && movementAllowed) { //zoom
 			zooming = true;

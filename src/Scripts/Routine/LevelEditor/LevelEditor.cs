@@ -140,7 +140,7 @@ public class LevelEditor : MonoBehaviour
 
         ProcessLevel();
 
-        Achievement.singleton.EarnAchievement(AchievementTypes.createLevelAchievement);
+        Achievement.singleton.EarnAchievement(AchievementTypes.createLevelAchievement, 1);
     }
 
     public void ChangeLevelEditorMode(bool enterEditMode)

@@ -252,6 +252,7 @@ public class LevelSerializer : MonoBehaviour {
         XmlTextWriter xmlWriter = new XmlTextWriter( ms, Encoding.ASCII );
         xmlWriter.Formatting = Formatting.Indented;
 
+		xmlWriter.WriteStartDocument();
 		xmlWriter.WriteStartElement( "level" ); // Root node
 		xmlWriter.WriteAttributeString( "name", level.Name );
 		xmlWriter.WriteAttributeString( "description", level.ShortDescription );

@@ -225,7 +225,7 @@ public class IphonesAvailable : MonoBehaviour
 			connectingDevice = false;
 	}
 	
-	public void show(BrassMonkeyWebDetection brassMonkeyDetection, string err)
+	public void show(BrassMonkeyWebDetection brassMonkeyDetection, string err = "")
 	{
 		GUIController.sharedInstance.GenericInputEnabled = false;
 		FadePlane.Singleton.TargetAlpha = 0.6f;

@@ -1,0 +1,6 @@
+public enum AchievementSaveStyles
+{
+	Additive,
+	Subtractive,
+	IfHigher
+}

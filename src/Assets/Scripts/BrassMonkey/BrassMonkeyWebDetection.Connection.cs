@@ -1,0 +1,57 @@
+using UnityEngine;
+using BrassMonkey;
+using BrassMonkey.Devices;
+using BrassMonkey.IO;
+
+// The connection part of BrassMonkeyWebDetection: starting it again, and a phone going away.
+public partial class BrassMonkeyWebDetection
+{
+	// Invoke'd by Reconnect: a new connection, as Start makes it, with the game's device on it.
+	void startupConnection()
+	{
+		connection = SmartConnection.GetInstance();
+		
+		connection.clearEvents();
+		connection.DeviceStateChange += new DeviceConnectionStateEvent(OnDeviceStateChange);
+		connection.ServerError += new ServerErrorEvent(OnServerError);
+		
+		if(!connection.EstablishConnection()) {
+			return;
+		}
+		
+		if(unityDevice == null)
+		{
+			brassInitialized = true;
+			unityDevice = new BrassMonkey.Devices.UnityDevice("UnityDevice", "UnityPlayer" + UnityEngine.Random.Range(0, 200000));
+		}
+		connection.ConnectDevice(unityDevice);
+		iPhonesAvailable.currentErr = string.Empty;
+		resetDevice();
+	}
+	
+	// Invoke'd after the controlling phone is released: the game can take a phone again, unless one took over meanwhile.
+	void resetDevice()
+	{
+		if(iphone == null)
+		{
+			deviceConnected = false;
+			if(unityDevice != null) unityDevice.SetVisible(true);
+		}
+		iPhonesAvailable.releasingDevice = false;
+	}
+	
+	public void OnDeviceDisconnected(TouchDevice device)
+	{
+		if(device == null) return;
+		
+		iPhonesAvailable.deviceDisconnected(device.GetDeviceId());
+		if(device == iphone)
+		{
+			// the controlling phone went away: play on with the keyboard
+			keyboardControl = true;
+			iphone = null;
+			iPhonesAvailable.releasingDevice = true;
+			Invoke("resetDevice", 1.5f);
+		}
+	}
+}

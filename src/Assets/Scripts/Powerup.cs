@@ -1,0 +1,62 @@
+using UnityEngine;
+
+// The truck's powerup: a net over the cargo that holds the immigrants in, with a rocket boost
+// (or the net alone). One a run: fired by GameInput (shake, double tap, the phone's button),
+// ended by the Rocket, which clears powerupAccrued and calls DisablePowerupFinished.
+public class Powerup : MonoBehaviour {
+
+	public bool powerupAccrued = true;
+	public Rocket rocket;
+	public GameObject cargoNet;
+	public bool cargoNetOnly;
+
+	private bool firing;
+
+	void Start()
+	{
+		cargoNet.renderer.enabled = false;
+
+		if (Utilities.IsLevelEditor) {
+			LevelEditor.singleton.LevelEditorModeChanged += HandleLevelEditorModeChanged;
+		}
+	}
+
+	void HandleLevelEditorModeChanged(bool editModeEntered)
+	{
+		if (!editModeEntered) {
+			powerupAccrued = true; // a new run
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (Utilities.IsLevelEditor && LevelEditor.singleton != null) {
+			LevelEditor.singleton.LevelEditorModeChanged -= HandleLevelEditorModeChanged;
+		}
+	}
+
+	public void AttemptFirePowerup()
+	{
+		if (!powerupAccrued || firing) {
+			return;
+		}
+		firing = true;
+
+		Color c = cargoNet.renderer.material.color;
+		cargoNet.renderer.material.color = new Color(c.r, c.g, c.b, 1f);
+		cargoNet.renderer.enabled = true;
+
+		if (cargoNetOnly) {
+			rocket.StartCoroutine(rocket.CargoNetOnlyActivate());
+		}
+		else {
+			rocket.StartCoroutine(rocket.Activate());
+		}
+	}
+
+	public void DisablePowerupFinished()
+	{
+		firing = false;
+		cargoNet.renderer.enabled = false;
+	}
+}

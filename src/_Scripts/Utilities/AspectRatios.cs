@@ -1,0 +1,6 @@
+public enum AspectRatios
+{
+	fourByThree,
+	sixteenByNine,
+	sixteenByTen
+}

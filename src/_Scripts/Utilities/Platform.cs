@@ -1,0 +1,10 @@
+public enum Platform
+{
+	All,
+	Standalone,
+	WebPlayer,
+	iPhone,
+	iPhoneRetina,
+	iPad,
+	MeeGoNokia
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class LoaderTests : Fresh
+	{
+		// LoaderSceneManager: Awake counts the launch, its coroutines pop the sound at 0.6 s, stop the particles
+		// at 1.5 s and ask for the main menu 1 s later, which opens at the end of that frame.
+		[Fact]
+		public void CoroutinesRunInGameTime()
+		{
+			PlayerPrefs.SetInt("numTimesLaunched", 4);
+			Host.LoadScene("Loader");
+			Assert.Equal(5, PlayerPrefs.GetInt("numTimesLaunched"));
+			Assert.Equal(1, PlayerPrefs.GetInt("firstLoadHappened"));
+			LoaderSceneManager loader = (LoaderSceneManager)Object.FindObjectOfType(typeof(LoaderSceneManager));
+			bool asked = false;
+			loader.LoadingMainMenuEvent += () => asked = true;
+
+			Host.Run(0.5f);
+			Assert.False(loader.audio.isPlaying);
+			Host.Run(0.2f);
+			Assert.True(loader.audio.isPlaying);
+			Assert.True(loader.emitter.emit);
+			Host.Run(0.9f);
+			Assert.False(loader.emitter.emit);
+			Host.Run(0.9f);
+			Assert.False(asked);
+			Host.Run(0.2f);
+			Assert.True(asked);
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+		}
+	}
+}
