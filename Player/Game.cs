@@ -20,13 +20,19 @@ namespace Player
 		// How long each input lets the game run before the next one is read.
 		public const float Settle = 0.5f;
 
-		static bool printing;
-		static string shown = "";
+		// Where the Level Portal runs unless --portal says otherwise: this machine.
+		public const string LocalPortal = "http://127.0.0.1:8070/";
 
-		// The engine's project settings, the PlayerPrefs file and the Level Portal's address.
+		static bool printing, paced;
+		static string shown = "";
+		static readonly Stopwatch clock = Stopwatch.StartNew();
+		static double due;
+
+		// The engine's project settings, the PlayerPrefs file and the Level Portal's address (the portal's base URL and
+		// the news banner's come from it). A played run (print) shows what changes and keeps frames in step with the real clock.
 		public static void Setup(string prefsFile, string portal, bool print)
 		{
-			printing = print;
+			printing = paced = print;
 			Host.Scenes = Scenes;
 			for (int i = 0; i < UserLayers.Length; i++) Host.Layers[8 + i] = UserLayers[i];
 			Host.DataPath = Path.Combine(AppContext.BaseDirectory, "Assets");
@@ -37,6 +43,14 @@ namespace Player
 			};
 			Prefabs.Register();
 			Host.PrefsFile = prefsFile;
+			PointAt(portal ?? LocalPortal);
+		}
+
+		static void PointAt(string portal)
+		{
+			if (!portal.EndsWith("/")) portal += "/";
+			PlayerPrefs.SetString("levelPortalURL", portal + "smuggle_truck/backend/");
+			PlayerPrefs.SetString("newsBannerURL", portal + "files/banner/banner.png");
 		}
 
 		// Opens the first scene and lets it run until the main menu is up.
@@ -98,6 +112,12 @@ namespace Player
 
 		static void Frame()
 		{
+			if (paced)
+			{
+				due = Math.Max(due + Host.FrameStep, clock.Elapsed.TotalSeconds - Host.FrameStep);
+				double ahead = due - clock.Elapsed.TotalSeconds;
+				if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
+			}
 			Host.Step();
 			string screen = string.Join("\n", Host.Screen);
 			if (screen == shown) return;

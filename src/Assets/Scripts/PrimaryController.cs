@@ -83,7 +83,7 @@ public class PrimaryController : MonoBehaviour {
             return;
         }
 
-        URLBuilder.urlStart = URL_START_PATH;
+        URLBuilder.urlStart = PlayerPrefs.GetString("levelPortalURL", URL_START_PATH);
  
         //If the user isn't logged into game center or if we aren't on iphone, default to guest user
         SetupGuestUser();

@@ -46,7 +46,7 @@ public class News : MonoBehaviour {
 	private IEnumerator LoadBanner()
     {
 		Debug.Log("Loading banner...");
-        string url = "http://banner.example/files/banner/banner.png";
+        string url = PlayerPrefs.GetString("newsBannerURL", "http://banner.example/files/banner/banner.png");
 		
 		if(!this.bannerPlane.renderer.enabled)
         {
