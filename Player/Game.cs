@@ -72,7 +72,9 @@ namespace Player
 				case "quit":
 					return false;
 				case "wait":
-					Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+					float seconds;
+					if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) Say("wait takes seconds");
+					else Run(seconds);
 					return !Host.QuitRequested;
 				case "click":
 					Host.ClickMatched = false;
@@ -86,11 +88,24 @@ namespace Player
 					Host.Type(field[0], field.Length > 1 ? field[1] : "");
 					break;
 				case "key":
-					Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+					KeyCode key;
+					if (Enum.TryParse(arg, true, out key)) Host.PressKey(key);
+					else Say("no key \"" + arg + "\"");
 					break;
 				default:
 					if (GUIController.sharedInstance == null) Say("no menu takes \"" + parts[0] + "\" here");
-					else GUIController.sharedInstance.SimulateButtonAction(line);
+					else
+					{
+						// as a click's handler: an exception is logged and the game goes on
+						try
+						{
+							GUIController.sharedInstance.SimulateButtonAction(line);
+						}
+						catch (Exception e)
+						{
+							UnityEngine.Debug.LogException(e);
+						}
+					}
 					break;
 			}
 			Run(Settle);

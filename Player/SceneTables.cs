@@ -10,6 +10,7 @@ namespace Player
 			switch (name)
 			{
 				case "Loader": LoaderScene.Build(); break;
+				case "MainMenu": MainMenuScene.Build(); break;
 				default: Debug.LogError("Scene '" + name + "' has no table in the Player"); break;
 			}
 			Scene.Finish();

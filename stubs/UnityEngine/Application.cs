@@ -56,7 +56,8 @@ namespace UnityEngine
 
 	public sealed class Screen
 	{
-		static bool s_fullScreen;
+		// a desktop player starts full screen, as Unity's player settings default
+		static bool s_fullScreen = true;
 		static bool s_showCursor = true;
 
 		Screen() { }
@@ -68,7 +69,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			s_fullScreen = false;
+			s_fullScreen = true;
 			s_showCursor = true;
 		}
 	}
