@@ -1,9 +1,12 @@
 // The Player's side of Unity, shared with the tests: the project's settings (scenes in build order, layers),
 // the data folder, the prefabs the game loads by name, and the typed inputs a player gives.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using BrassMonkey;
+using BrassMonkey.Devices;
 using UnityEngine;
 
 namespace Player
@@ -92,6 +95,27 @@ namespace Player
 					if (Enum.TryParse(arg, true, out key)) Host.PressKey(key);
 					else Say("no key \"" + arg + "\"");
 					break;
+				case "mouse":
+					string[] xy = arg.Split(' ');
+					float x, y;
+					if (xy.Length == 2 && float.TryParse(xy[0], out x) && float.TryParse(xy[1], out y)) Host.MousePosition = new Vector3(x, y, 0f);
+					else Say("mouse <x> <y>: screen pixels from the bottom left");
+					break;
+				case "press":
+				case "release":
+					Host.MouseButton(0, parts[0] == "press");
+					break;
+				case "scroll":
+					float delta;
+					if (float.TryParse(arg, out delta)) Host.Scroll(new Vector2(0f, delta));
+					else Say("scroll <amount>");
+					break;
+				case "send":
+					Send(arg.Split(' '));
+					break;
+				case "phone":
+					Phone(arg);
+					break;
 				default:
 					if (GUIController.sharedInstance == null) Say("no menu takes \"" + parts[0] + "\" here");
 					else
@@ -134,6 +158,11 @@ namespace Player
 				if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
 			}
 			Host.Step();
+			if (phone != null)
+			{
+				List<string> received = Phones.Received(phone);
+				for (; heard < received.Count; heard++) if (printing) Console.WriteLine("[phone] " + received[heard]);
+			}
 			string screen = string.Join("\n", Host.Screen);
 			if (screen == shown) return;
 			shown = screen;
@@ -141,6 +170,45 @@ namespace Player
 			Console.WriteLine("+-- screen");
 			foreach (string text in Host.Screen) Console.WriteLine("| " + text.Replace("\n", "\n| "));
 			Console.WriteLine("+--");
+		}
+
+		// What the engine sends when two objects meet (no physics runs here): `send OnTriggerEnter <object> <other>`
+		// gives the object's scripts the other's collider; an OnCollision message gives them a collision with the other.
+		static void Send(string[] words)
+		{
+			GameObject target = words.Length > 1 ? GameObject.Find(words[1]) : null;
+			GameObject other = words.Length > 2 ? GameObject.Find(words[2]) : null;
+			if (target == null || (words.Length > 2 && other == null))
+			{
+				Say("send <message> <object> [<other object>]: no such object here");
+				return;
+			}
+			object with = null;
+			if (other != null)
+			{
+				Collider collider = other.GetComponent<Collider>();
+				if (!words[0].StartsWith("OnCollision")) with = collider;
+				else with = new Collision { m_Collider = collider, m_Rigidbody = other.rigidbody };
+			}
+			Host.SendMessage(target, words[0], with);
+		}
+
+		// A phone running the Brass Monkey controller app: `phone <name>` makes one available to the game,
+		// `phone say <text>` sends a string as the app does, `phone quit` leaves the app. What the game sends it is printed.
+		static TouchDevice phone;
+		static int heard;
+		const int StringChannel = 4;
+
+		static void Phone(string arg)
+		{
+			if (arg.StartsWith("say ") && phone != null) Phones.SendString(phone, StringChannel, arg.Substring(4));
+			else if (arg == "quit" && phone != null) Phones.Disconnect(phone);
+			else if (arg.Length > 0 && !arg.StartsWith("say ") && arg != "quit")
+			{
+				phone = Phones.MakeAvailable(arg);
+				heard = 0;
+			}
+			else Say("phone <name> | phone say <text> | phone quit");
 		}
 
 		static void Say(string text)
