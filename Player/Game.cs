@@ -56,12 +56,12 @@ namespace Player
 			PlayerPrefs.SetString("newsBannerURL", portal + "files/banner/banner.png");
 		}
 
-		// Opens the first scene and lets it run until the main menu is up.
-		public static void Start()
+		// Opens the first scene and lets it run until the main menu is up; or another scene, as the editor plays the scene open in it.
+		public static void Start(string first = "Loader")
 		{
-			Host.LoadScene(Scenes[0]);
+			Host.LoadScene(first);
 			Stopwatch clock = Stopwatch.StartNew();
-			while (Application.loadedLevelName != "MainMenu" && clock.Elapsed.TotalSeconds < 10) Frame();
+			while (Application.loadedLevelName == "Loader" && clock.Elapsed.TotalSeconds < 10) Frame();
 			Run(Settle);
 		}
 
@@ -91,9 +91,12 @@ namespace Player
 					Host.Type(field[0], field.Length > 1 ? field[1] : "");
 					break;
 				case "key":
+				case "keydown":
+				case "keyup":
 					KeyCode key;
-					if (Enum.TryParse(arg, true, out key)) Host.PressKey(key);
-					else Say("no key \"" + arg + "\"");
+					if (!Enum.TryParse(arg, true, out key)) Say("no key \"" + arg + "\"");
+					else if (parts[0] == "key") Host.PressKey(key);
+					else Host.HoldKey(key, parts[0] == "keydown");
 					break;
 				case "mouse":
 					string[] xy = arg.Split(' ');
@@ -117,13 +120,16 @@ namespace Player
 					Phone(arg);
 					break;
 				default:
-					if (GUIController.sharedInstance == null) Say("no menu takes \"" + parts[0] + "\" here");
+					// the scene's own GUIController where none is the shared one (the Brass Monkey controller's)
+					GUIController gui = GUIController.sharedInstance;
+					if (gui == null) gui = (GUIController)UnityEngine.Object.FindObjectOfType(typeof(GUIController));
+					if (gui == null) Say("no menu takes \"" + parts[0] + "\" here");
 					else
 					{
 						// as a click's handler: an exception is logged and the game goes on
 						try
 						{
-							GUIController.sharedInstance.SimulateButtonAction(line);
+							gui.SimulateButtonAction(line);
 						}
 						catch (Exception e)
 						{
@@ -173,14 +179,19 @@ namespace Player
 		}
 
 		// What the engine sends when two objects meet (no physics runs here): `send OnTriggerEnter <object> <other>`
-		// gives the object's scripts the other's collider; an OnCollision message gives them a collision with the other.
+		// gives the object's scripts the other's collider; an OnCollision message gives them a collision with the other,
+		// touching where the other's collider is nearest the object, at the speed given last (the two rigidbodies'
+		// difference in velocity if none is given). A Stay message is sent at each physics step from then on, until an
+		// Exit message for the two is sent.
 		static void Send(string[] words)
 		{
 			GameObject target = words.Length > 1 ? GameObject.Find(words[1]) : null;
 			GameObject other = words.Length > 2 ? GameObject.Find(words[2]) : null;
-			if (target == null || (words.Length > 2 && other == null))
+			float speed = 0f;
+			if (target == null || (words.Length > 2 && other == null) || (words.Length > 3
+				&& !float.TryParse(words[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out speed)))
 			{
-				Say("send <message> <object> [<other object>]: no such object here");
+				Say("send <message> <object> [<other object> [<speed>]]: no such object here");
 				return;
 			}
 			object with = null;
@@ -188,9 +199,33 @@ namespace Player
 			{
 				Collider collider = other.GetComponent<Collider>();
 				if (!words[0].StartsWith("OnCollision")) with = collider;
-				else with = new Collision { m_Collider = collider, m_Rigidbody = other.rigidbody };
+				else with = Meeting(target, other, collider, words.Length > 3 ? (float?)speed : null);
 			}
+			if (other != null && words[0].EndsWith("Stay"))
+			{
+				Host.Touch(target, other, words[0], with);
+				return;
+			}
+			if (other != null && words[0].EndsWith("Exit")) Host.Untouch(target, other);
 			Host.SendMessage(target, words[0], with);
+		}
+
+		static Collision Meeting(GameObject target, GameObject other, Collider collider, float? speed)
+		{
+			Vector3 velocity = (other.rigidbody != null ? other.rigidbody.velocity : Vector3.zero) - (target.rigidbody != null ? target.rigidbody.velocity : Vector3.zero);
+			if (speed != null)
+			{
+				Vector3 along = target.transform.position - other.transform.position;
+				velocity = along.magnitude > 0f ? along * (speed.Value / along.magnitude) : new Vector3(0f, speed.Value, 0f);
+			}
+			Vector3 point = other.transform.position;
+			if (collider != null)
+			{
+				Bounds box = collider.bounds;
+				Vector3 at = target.transform.position;
+				point = new Vector3(Mathf.Clamp(at.x, box.min.x, box.max.x), Mathf.Clamp(at.y, box.min.y, box.max.y), Mathf.Clamp(at.z, box.min.z, box.max.z));
+			}
+			return new Collision { m_Collider = collider, m_Rigidbody = other.rigidbody, m_RelativeVelocity = velocity, m_Contacts = new[] { new ContactPoint(point) } };
 		}
 
 		// A phone running the Brass Monkey controller app: `phone <name>` makes one available to the game,

@@ -19,6 +19,8 @@ namespace Player
 			dialogs.undergroundPreview = Picture("Underground");
 			dialogs.forestPreview = Picture("Forest");
 
+			LevelPrefabs.Build();
+
 			Scene.Finish();
 		}
 

@@ -34,6 +34,8 @@ namespace Tests
 		[System.Runtime.CompilerServices.ModuleInitializer]
 		internal static void ReadStaticsAtStart()
 		{
+			// a new process sets the project up (its layers) before the game's classes start
+			Player.Game.Setup(null, null, false);
 			foreach (Type type in typeof(LevelSelect).Assembly.GetTypes())
 			{
 				if (type.ContainsGenericParameters || type.Name.Contains("<")) continue;

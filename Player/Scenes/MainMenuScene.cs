@@ -48,6 +48,23 @@ namespace Player
 			news.bannerPlane.renderer.enabled = false;
 			news.upPosition = 2f;
 			news.downPosition = -2f;
+
+			// Brass Monkey: a phone as the controller; the icon on the start screen, the device picker and its picture buttons
+			GameObject brassMonkey = Scene.Root("BrassMonkey", typeof(BrassMonkeyWebDetection), typeof(IphonesAvailable));
+			brassMonkey.GetComponent<BrassMonkeyWebDetection>().AppUID = "com.example.SmuggleTruck";
+			Scene.Child(start, "BMIcon", typeof(MeshRenderer));
+			IphonesAvailable picker = brassMonkey.GetComponent<IphonesAvailable>();
+			picker.useDeviceStyle = Picture("Use Device");
+			picker.useKeyboardStyle = Picture("Use Keyboard");
+			picker.reconnectStyle = Picture("Reconnect");
+			picker.ignoreStyle = Picture("Ignore");
+		}
+
+		static GUIStyle Picture(string caption)
+		{
+			GUIStyle style = new GUIStyle();
+			style.name = caption;
+			return style;
 		}
 
 		static GameObject Screen(string name, float x)

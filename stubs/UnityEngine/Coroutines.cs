@@ -132,10 +132,14 @@ namespace UnityEngine
 			return method == null ? null : Invoke(target, method, null);
 		}
 
+		// a message with an argument (taken if the method has a parameter); one written as an IEnumerator runs as a
+		// coroutine, as Unity runs an IEnumerator OnTriggerEnter or OnCollisionEnter
 		internal static void Send(MonoBehaviour target, string name, object arg)
 		{
 			MethodInfo method = Find(target.GetType(), name, true);
-			if (method != null) Invoke(target, method, arg);
+			if (method == null) return;
+			IEnumerator routine = Invoke(target, method, arg) as IEnumerator;
+			if (routine != null && !target.destroyed) Engine.StartCoroutine(target, routine, null);
 		}
 
 		internal static bool Has(MonoBehaviour target, string name)

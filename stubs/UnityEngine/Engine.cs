@@ -1,6 +1,7 @@
 // Part of the stand-in of the Unity engine (UnityEngine.dll).
 // Covers the engine's inner work (internal only): the object lists, the lifecycle (Awake, OnEnable, OnDisable,
-// OnDestroy), Instantiate, Destroy, scene loading, coroutines and Invoke, and one frame in Unity's order.
+// OnDestroy), Instantiate, Destroy, scene loading, coroutines and Invoke, the contacts the player keeps up (their
+// Stay messages), and one frame in Unity's order.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,6 +41,17 @@ namespace UnityEngine
 			internal Object target;
 			internal float due;
 		}
+
+		// a contact the player keeps up: its Stay message goes to the target at each physics step, as Unity sends
+		// OnTriggerStay/OnCollisionStay while two objects touch
+		internal class Contact
+		{
+			internal GameObject target, other;
+			internal string message;
+			internal object with;
+		}
+
+		internal static List<Contact> contacts = new List<Contact>();
 
 		class PendingLoad
 		{
@@ -566,6 +578,7 @@ namespace UnityEngine
 					try
 					{
 						SendAll("FixedUpdate");
+						SendContacts();
 					}
 					finally
 					{
@@ -601,7 +614,26 @@ namespace UnityEngine
 			EndOfFrame();
 		}
 
+		static void SendContacts()
+		{
+			contacts.RemoveAll(c => !c.target || !c.other);
+			foreach (Contact c in contacts.ToArray()) Host.SendMessage(c.target, c.message, c.with);
+		}
+
 		static void EndOfFrame()
+		{
+			DestroyDue();
+			while (loads.Count > 0)
+			{
+				PendingLoad load = loads[0];
+				loads.RemoveAt(0);
+				LoadNow(load.name, load.index, load.additive);
+				// what the new scene's Awakes destroyed (a kept singleton's copy) is gone before its Starts, as in Unity
+				DestroyDue();
+			}
+		}
+
+		static void DestroyDue()
 		{
 			for (int pass = 0; pass < 10; pass++)
 			{
@@ -612,12 +644,6 @@ namespace UnityEngine
 					destroys.Remove(d);
 					DestroyNow(d.target);
 				}
-			}
-			while (loads.Count > 0)
-			{
-				PendingLoad load = loads[0];
-				loads.RemoveAt(0);
-				LoadNow(load.name, load.index, load.additive);
 			}
 		}
 
@@ -633,6 +659,7 @@ namespace UnityEngine
 			invokes.Clear();
 			destroys.Clear();
 			loads.Clear();
+			contacts.Clear();
 			builtComponents = new List<Component>();
 			building = false;
 			inOnGUI = false;

@@ -45,7 +45,8 @@ namespace UnityEngine
 		{
 			TakeControlName();
 			Show(text);
-			return Click(text);
+			// a picture button (its style draws it, no text) is clicked by its style's name
+			return Click(string.IsNullOrEmpty(text) && style != null && style.name != null ? style.name : text);
 		}
 
 		public static bool Button(Rect position, Texture image)
@@ -105,9 +106,10 @@ namespace UnityEngine
 			return true;
 		}
 
+		// an unnamed field is the control named "", as GetNameOfFocusedControl gives it in Unity
 		static string Field(string text)
 		{
-			string name = TakeControlName();
+			string name = TakeControlName() ?? "";
 			string given;
 			if (Engine.inOnGUI && s_enabled && name != null && typed.TryGetValue(name, out given))
 			{
@@ -197,6 +199,7 @@ namespace UnityEngine
 	public sealed class GUIStyle
 	{
 		GUIStyleState m_Normal = new GUIStyleState();
+		internal string name;	// as the Inspector names it
 
 		internal GUIStyle() { }
 

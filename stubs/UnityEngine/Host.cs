@@ -91,6 +91,19 @@ namespace UnityEngine
 			}
 		}
 
+		// target and other touch from now on: message (OnTriggerStay or OnCollisionStay) goes to target, with the other's
+		// collider or collision, at each physics step until Untouch
+		public static void Touch(GameObject target, GameObject other, string message, object with)
+		{
+			Engine.contacts.Add(new Engine.Contact { target = target, other = other, message = message, with = with });
+		}
+
+		// target and other no longer touch
+		public static void Untouch(GameObject target, GameObject other)
+		{
+			Engine.contacts.RemoveAll(c => c.target == target && c.other == other);
+		}
+
 		// a fresh engine for the next test; keeps Scenes, BuildScene, Layers, Prefabs, DataPath
 		public static void Reset()
 		{

@@ -129,7 +129,7 @@ namespace UnityEngine
 
 	public sealed class iPhoneKeyboard
 	{
-		bool m_Active = true;
+		bool m_Active; // a desktop player shows no on-screen keyboard: it is never active
 
 		iPhoneKeyboard() { }
 

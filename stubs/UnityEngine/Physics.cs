@@ -195,8 +195,19 @@ namespace UnityEngine
 		Vector3 m_CenterOfMass;
 		float m_Drag;
 		bool m_IsKinematic;
-		// what was asked of it, for a test to read
+		// what was asked of it since the current physics step began (the forces that step would apply), for a test to read
 		[NonSerialized] internal List<string> calls = new List<string>();
+		[NonSerialized] int callsStep = -1;
+
+		void Record(string call)
+		{
+			if (callsStep != Engine.fixedStep)
+			{
+				calls.Clear();
+				callsStep = Engine.fixedStep;
+			}
+			calls.Add(call);
+		}
 
 		public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 		public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; } }
@@ -209,23 +220,23 @@ namespace UnityEngine
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position)
 		{
-			calls.Add("AddForceAtPosition " + force + " " + position);
+			Record("AddForceAtPosition " + force + " " + position);
 		}
 
-		public void AddTorque(float x, float y, float z) { calls.Add("AddTorque " + new Vector3(x, y, z)); }
+		public void AddTorque(float x, float y, float z) { Record("AddTorque " + new Vector3(x, y, z)); }
 
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
 		{
-			calls.Add("AddExplosionForce " + explosionForce + " " + explosionPosition + " " + explosionRadius + " " + upwardsModifier);
+			Record("AddExplosionForce " + explosionForce + " " + explosionPosition + " " + explosionRadius + " " + upwardsModifier);
 		}
 
 		public void MovePosition(Vector3 position)
 		{
-			calls.Add("MovePosition " + position);
+			Record("MovePosition " + position);
 			this.position = position;
 		}
 
-		public void WakeUp() { calls.Add("WakeUp"); }
+		public void WakeUp() { Record("WakeUp"); }
 	}
 
 	public class Joint : Component

@@ -44,6 +44,13 @@ public class JControlledCar : MonoBehaviour {
 		float acceleration = GameInput.CarAcceleration;
 		if (GameInput.singleton != null && GameInput.singleton.inputEnabled && GameController.singleton.gameEventsEnabled) {
 			acceleration += GameInput.singleton.BMAcceleration; // a Brass Monkey phone's gas/brake
+			// the desktop game's keys: right arrow gas, left arrow brake and reverse
+			if (Input.GetKey(KeyCode.RightArrow)) {
+				acceleration += 1f;
+			}
+			if (Input.GetKey(KeyCode.LeftArrow)) {
+				acceleration -= 1f;
+			}
 		}
 
 		if (!noContact && acceleration != 0f) {

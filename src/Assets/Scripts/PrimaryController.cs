@@ -584,8 +584,8 @@ public class PrimaryController : MonoBehaviour {
 
         if (!levelDataLoader.IsError)
         {
-            content = CustomParser.XMLErrorContentAtStart(buffer);
             buffer = levelDataLoader.Response;
+            content = CustomParser.XMLErrorContentAtStart(buffer);
 
             if (content != string.Empty)
             {

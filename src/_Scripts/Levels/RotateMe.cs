@@ -20,7 +20,7 @@ public class RotateMe : MonoBehaviour
 			} else if (z) {
 				rotation = new Vector3(0, 0, speed * Time.deltaTime);
 			}
-			transform.Rotate(transform.rotation.eulerAngles + rotation);
+			transform.Rotate(rotation);
 		}
 		
 		void FixedUpdate()

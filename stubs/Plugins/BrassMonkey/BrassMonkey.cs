@@ -70,6 +70,14 @@ namespace BrassMonkey
 		public SocketException exception;
 	}
 
+	// Mono, which Unity runs the SDK on, gives a socket error's Winsock code on every platform (.NET on Unix gives errno).
+	class WinsockException : SocketException
+	{
+		internal WinsockException(SocketError error) : base((int)error) { }
+
+		public override int ErrorCode { get { return (int)SocketErrorCode; } }
+	}
+
 	public static class SettingsManager
 	{
 		public static string UID;

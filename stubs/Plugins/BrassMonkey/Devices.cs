@@ -25,7 +25,7 @@ namespace BrassMonkey.Devices
 
 	public class DeviceStore
 	{
-		static DeviceStore instance;
+		internal static DeviceStore instance;
 		List<BMDevice> devices = new List<BMDevice>();
 
 		public static DeviceStore GetInstance()
@@ -53,7 +53,7 @@ namespace BrassMonkey.Devices
 	// Discovery: finds the phones that announce themselves while it runs.
 	public class DeviceManager
 	{
-		static DeviceManager instance;
+		internal static DeviceManager instance;
 		IDiscoveryService discovery;
 		bool discovering;
 		internal List<TouchDevice> waiting = new List<TouchDevice>();	// phones announced, not found yet

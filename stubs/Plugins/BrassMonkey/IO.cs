@@ -62,6 +62,7 @@ namespace BrassMonkey.IO
 	public class SmartConnection : INetConnection
 	{
 		internal static SmartConnection current;
+		internal static bool PortInUse;	// another instance of the game holds the server's port
 		bool established;
 		List<BMDevice> devices = new List<BMDevice>();	// connected through this connection
 
@@ -82,8 +83,16 @@ namespace BrassMonkey.IO
 			ServerError = null;
 		}
 
+		// Fails with the socket error "address in use" while the port is held (PortInUse).
 		public bool EstablishConnection()
 		{
+			if (PortInUse) {
+				if (ServerError != null) {
+					ServerError(new BrassMonkeySocketException { type = BrassMonkeyException.SOCKET_ERROR, message = "Address already in use",
+						exception = new WinsockException(System.Net.Sockets.SocketError.AddressAlreadyInUse) });
+				}
+				return false;
+			}
 			established = true;
 			return true;
 		}

@@ -11,6 +11,17 @@ namespace BrassMonkey
 	{
 		static int count;
 
+		// As a new process has it: no phone, no connection, no discovery, the port free.
+		internal static void Reset()
+		{
+			count = 0;
+			DeviceStore.instance = null;
+			DeviceManager.instance = null;
+			SmartConnection.current = null;
+			SmartConnection.PortInUse = false;
+			Util.Logging.LoggerFactory.logger = null;
+		}
+
 		// The phone announces itself; discovery finds it (AVAILABLE) while it runs.
 		internal static TouchDevice MakeAvailable(string name)
 		{

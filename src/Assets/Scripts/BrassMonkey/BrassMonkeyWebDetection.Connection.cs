@@ -1,5 +1,4 @@
 using UnityEngine;
-using BrassMonkey;
 using BrassMonkey.Devices;
 using BrassMonkey.IO;
 
@@ -19,7 +18,7 @@ public partial class BrassMonkeyWebDetection
 			return;
 		}
 		
-		if(unityDevice == null)
+		if(unityDevice == null)	// Start's connection failed before it made the game's device
 		{
 			brassInitialized = true;
 			unityDevice = new BrassMonkey.Devices.UnityDevice("UnityDevice", "UnityPlayer" + UnityEngine.Random.Range(0, 200000));
@@ -35,20 +34,18 @@ public partial class BrassMonkeyWebDetection
 		if(iphone == null)
 		{
 			deviceConnected = false;
-			if(unityDevice != null) unityDevice.SetVisible(true);
+			unityDevice.SetVisible(true);
 		}
 		iPhonesAvailable.releasingDevice = false;
 	}
 	
 	public void OnDeviceDisconnected(TouchDevice device)
 	{
-		if(device == null) return;
-		
 		iPhonesAvailable.deviceDisconnected(device.GetDeviceId());
 		if(device == iphone)
 		{
-			// the controlling phone went away: play on with the keyboard
-			keyboardControl = true;
+			// the controlling phone is gone (it quit or was released): its gas or brake is let go
+			if(GameInput.singleton != null) GameInput.singleton.BMAcceleration = 0;
 			iphone = null;
 			iPhonesAvailable.releasingDevice = true;
 			Invoke("resetDevice", 1.5f);

@@ -55,6 +55,7 @@ public class CargoTrigger : MonoBehaviour {
 	    if (col.gameObject.layer == Layers.immigrantLayer)
 	    {
 	        Immigrant immigrant = col.GetComponent<Immigrant>();
+			inCargoImmigrants.Remove(immigrant);
 			if(!immigrant.alive)
 			{
 				return;

@@ -1,0 +1,325 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
+using LevelPortal;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// The Level Portal jobs, from the Player's inputs, against the stand-in started on a free port.
+	public class PortalTests : Launched, IDisposable
+	{
+		readonly PortalServer portal = new PortalServer();
+		static readonly HttpClient http = new HttpClient();
+
+		public new void Dispose()
+		{
+			portal.Dispose();
+			base.Dispose();
+		}
+
+		string Api
+		{
+			get { return portal.BaseUrl + "smuggle_truck/backend/"; }
+		}
+
+		static PrimaryController Controller
+		{
+			get { return PrimaryController.Singleton; }
+		}
+
+		// inputs, each followed by frames until no download has run for a while (a reply may start the next request)
+		static void Go(params string[] lines)
+		{
+			foreach (string line in lines)
+			{
+				Player.Game.Do(line);
+				int idle = 0;
+				Stopwatch clock = Stopwatch.StartNew();
+				while (idle < 10 && clock.Elapsed.TotalSeconds < 20)
+				{
+					Host.Step();
+					if (!Host.Busy) idle++;
+					else { idle = 0; Thread.Sleep(1); }
+				}
+			}
+		}
+
+		// another player's game: registers them (id "<user>-id") and submits their levels; returns the levels' ids
+		List<string> Seed(string user, params string[] levels)
+		{
+			http.GetStringAsync(Api + "users/saveUserData/gameCenterUserID:" + user + "-id/gameCenterUsername:" + user + "/.xml").Wait();
+			List<string> ids = new List<string>();
+			foreach (string level in levels)
+			{
+				LevelObject made = LevelLoader.LoadLevelFromResources("DesertSource");
+				made.Name = level;
+				made.WriteData();
+				Dictionary<string, string> form = new Dictionary<string, string> { { "name", level }, { "shortDescription", "by " + user }, { "levelData", made.Data } };
+				for (int i = 1; i <= 5; i++)
+				{
+					form["medal" + i + "Cargo"] = i.ToString();
+					form["medal" + i + "Time"] = (70 - 10 * i).ToString();
+				}
+				HttpResponseMessage reply = http.PostAsync(Api + "levels/setData/gameCenterUserID:" + user + "-id/.xml", new FormUrlEncodedContent(form)).Result;
+				ids.Add(CustomParser.GetLevelIDFromXML(reply.Content.ReadAsStringAsync().Result));
+			}
+			return ids;
+		}
+
+		void Rate(string user, string levelId, int rating)
+		{
+			http.GetStringAsync(Api + "ratings/setRating/gameCenterUserID:" + user + "-id/rating:" + rating + "/levelID:" + levelId + "/.xml").Wait();
+		}
+
+		static void SignIn(string user)
+		{
+			PlayerPrefs.SetString("levelLobbyUsername", user);
+			PlayerPrefs.SetString("levelLobbyUserID", user + "-id");
+		}
+
+		// the level list's lines, in order
+		static List<string> Lines()
+		{
+			List<string> lines = new List<string>();
+			for (int i = 0; ListLine(0, i) != null; i++) lines.Add(ListLine(0, i));
+			return lines;
+		}
+
+		// a new run of the Player on that prefs file (null: a new machine), pointed at the stand-in
+		void StartWith(string prefsFile, params string[] user)
+		{
+			Host.Reset();
+			Player.Game.Setup(prefsFile, portal.BaseUrl, false);
+			if (user.Length > 0) SignIn(user[0]);
+			Launch();
+		}
+
+		// a new level in My Levels, named and described
+		static void NewLevel(string name)
+		{
+			Go("startgame", "MyLevels", "NewLevel", "click Desert");
+			Describe(name, "up");
+		}
+
+		// as the settings and submission dialog saves them, then the level editor its data
+		static void Describe(string name, string description)
+		{
+			Controller.EditName = name;
+			Controller.EditShortDescription = description;
+			Controller.EditData = LevelSerializer.LevelToString(Controller.selectedLevel);
+		}
+
+		// the dialog's Submit Level, past its checks (it saves the level through the level editor first)
+		static void Submit()
+		{
+			Controller.SubmitLevel();
+			Go("wait 0.1");
+		}
+
+		[Fact]
+		public void GuestChoosesAUsernameThenTheSubmissionGoesOn()
+		{
+			string prefs = Path.GetTempFileName();
+			try
+			{
+				Seed("ann", "Ramp");
+				StartWith(prefs);
+				NewLevel("Hill");
+				Submit();
+				Assert.True(Shows("Choose your username"));
+				Go("type  ab", "click Save");
+				Assert.True(Shows("Please choose a username that has at least 3 characters and less than 14 characters."));
+				Go("click OK", "type  Ann", "click Save");
+				Assert.True(Shows("This username is already taken. Please choose a different username."));
+				Go("click OK", "type  bob", "click Save");
+				Assert.True(Shows("Level successfully submitted."));
+				string id = PlayerPrefs.GetString("levelLobbyUserID");
+				Assert.Equal("bob", PlayerPrefs.GetString("levelLobbyUsername"));
+				Assert.True(Guid.TryParse(id, out Guid _));
+				Assert.Equal(id, Controller.selectedLevel.UserID);
+				Assert.Empty(Host.Errors);
+
+				// the level's local copy gone: after a restart the user's levels come from the portal
+				PlayerPrefs.DeleteKey("LocalLevelIDList");
+				StartWith(prefs);
+				Go("startgame", "MyLevels");
+				Assert.Equal("bob", Controller.UserObj.Username);
+				Assert.True(Controller.IsUserOnlineEnabled);
+				Assert.Equal(new[] { "Hill" }, Lines());
+				Assert.Equal(LevelObject.StatusType.Submitted, Select.SelectedLevelObject.Status);
+			}
+			finally
+			{
+				File.Delete(prefs);
+			}
+		}
+
+		[Fact]
+		public void SubmissionChecksTheNameTakesTheServerIdAndUpdates()
+		{
+			Seed("ann", "Ramp");
+			Seed("bob");
+			StartWith(null, "bob");
+			Go("startgame", "MyLevels", "NewLevel", "click Desert");
+			GUIDialogs.Singleton.ShowSubmitDialog = true; // the level editor's Settings & Submission button
+			Go("type nameField Tutorial", "type descriptionField up", "click Submit Level");
+			Assert.True(Shows("A game level by the name Tutorial already exists."));
+			Go("click OK", "type nameField Ramp", "type bronzeField 0", "click Submit Level");
+			Assert.True(Shows("Bronze medal time should be a positive number."));
+			Go("click OK", "click Cancel");
+
+			Describe("ramp ", "up");
+			Submit();
+			Assert.True(Shows("Level name already exists in the Level Portal. Please choose a different level name."));
+			Describe("Hill", "up");
+			Go("click OK");
+			Submit();
+			Assert.True(Shows("Level successfully submitted."));
+			LevelObject hill = Controller.selectedLevel;
+			Assert.Equal("2", hill.Id);
+			Assert.Equal(LevelObject.StatusType.Submitted, hill.Status);
+			Assert.Equal("bob-id", hill.UserID);
+			Assert.Equal(1, PlayerPrefs.GetInt("submitLevelAchievement"));
+
+			// an edit goes to the same level on the portal
+			Describe("Hill", "steeper");
+			Assert.Equal(LevelObject.StatusType.SubmittedWithLocalChanges, Controller.selectedLevel.Status);
+			Go("click OK");
+			Submit();
+			Assert.True(Shows("Level successfully submitted."));
+			Go("click OK", "LevelPortal", "wait 3", "NewestLevels");
+			Assert.Equal(new[] { "Hill", "Ramp" }, Lines());
+			Assert.Equal("steeper", Select.levelDescriptionText.text);
+		}
+
+		[Fact]
+		public void PortalListsNewestTopRatedAndSearched()
+		{
+			List<string> ann = Seed("ann", "Ramp", "Bumps");
+			Seed("cid", "Cliff");
+			Rate("cid", ann[0], 5);
+			Rate("dan", ann[0], 2);
+			Rate("dan", ann[1], 4);
+			StartWith(null);
+			Go("startgame", "LevelPortal", "wait 3");
+			Assert.True(Select.IsSavedBuckets);
+			Assert.True(Select.emptySavedLevelsParent.active);
+			Go("NewestLevels");
+			Assert.Equal(new[] { "Cliff", "Bumps", "Ramp" }, Lines());
+			Go("TopRatedLevels");
+			Assert.Equal(new[] { "Bumps", "Ramp", "Cliff" }, Lines());
+			Assert.Equal("3.5", Controller.currLevelList[1].Rating);
+
+			Go("SearchLevels");
+			Assert.True(Shows("Level name or Author name"));
+			Go("type searchField ANN", "click Search");
+			Assert.Equal(new[] { "Bumps", "Ramp" }, Lines());
+			Go("SearchLevels", "type searchField cli", "click Search");
+			Assert.Equal(new[] { "Cliff" }, Lines());
+			Go("SearchLevels", "type searchField zzz", "click Search");
+			Assert.Empty(Lines());
+			Assert.True(Select.noResultsFoundTextRenderer.enabled);
+			Assert.Empty(Host.Errors);
+		}
+
+		[Fact]
+		public void DownloadedLevelsOpenToPlayAndEdit()
+		{
+			string prefs = Path.GetTempFileName();
+			try
+			{
+				Seed("ann", "Ramp");
+				StartWith(prefs);
+				Go("startgame", "LevelPortal", "wait 3", "NewestLevels", "play", "wait 3");
+				Assert.Equal("GameLevel", Application.loadedLevelName);
+				Assert.Equal("Ramp", GameController.levelObj.Name);
+				Assert.Equal(LevelObject.LevelTypes.desert, GameController.levelObj.LevelType);
+				Assert.Equal(3, GameController.levelObj.GroundTiles.Count);
+				Assert.Empty(Host.Errors);
+				Assert.Equal(80f, GameObject.Find("EndFlag(Clone)").transform.position.z);
+
+				// played before: kept in Saved Levels
+				StartWith(prefs);
+				Go("startgame", "LevelPortal", "wait 3");
+				Assert.Equal(new[] { "Ramp" }, Lines());
+
+				// the user's own level, listed from the portal, opens in the editor
+				Seed("bob", "Hill");
+				StartWith(null, "bob");
+				Go("startgame", "MyLevels", "edit", "wait 3");
+				Assert.Equal("LevelEditorScene", Application.loadedLevelName);
+				Assert.Equal("Hill", GameController.levelObj.Name);
+				Assert.Equal(3, GameController.levelObj.GroundTiles.Count);
+			}
+			finally
+			{
+				File.Delete(prefs);
+			}
+		}
+
+		[Fact]
+		public void ALevelGoneFromThePortalIsNotOpened()
+		{
+			Seed("ann", "Ramp");
+			StartWith(null);
+			Go("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			int port = new Uri(portal.BaseUrl).Port;
+			portal.Dispose();
+			using (new PortalServer(port))
+			{
+				Go("play", "wait 3");
+				Assert.True(Shows("Could not load level data. Please try again soon."));
+				Assert.Equal("MainMenu", Application.loadedLevelName);
+			}
+		}
+
+		[Fact]
+		public void RatingShowsTheNewAverageButNotOnYourOwnLevel()
+		{
+			List<string> ids = Seed("ann", "Ramp");
+			Rate("cid", ids[0], 2);
+			StartWith(null);
+			Go("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Assert.Equal("Rating", Select.bestRunRegion.ratingHeaderText.text);
+			Go("rate5");
+			Assert.True(Shows("Choose your username"));
+			Go("type  dan", "click Save");
+			Assert.Equal("3.5", Select.SelectedLevelObject.Rating);
+			Assert.Equal(5, Select.SelectedLevelObject.PlayerRating);
+			Assert.Equal("Your Rating", Select.bestRunRegion.ratingHeaderText.text);
+
+			StartWith(null, "ann");
+			Go("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Assert.Equal("3.5", Select.SelectedLevelObject.Rating);
+			Go("rate1");
+			Assert.True(Shows("You can't rate your own levels."));
+			Assert.Equal(-1, Select.SelectedLevelObject.PlayerRating);
+		}
+
+		[Fact]
+		public void WithThePortalDownActionsAskForTheInternet()
+		{
+			Seed("ann", "Ramp");
+			StartWith(null);
+			Go("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			portal.Dispose();
+			Go("rate3");
+			Assert.True(Shows("Please make sure you're connected to the Internet."));
+			Go("click OK", "click Cancel", "play", "wait 3");
+			Assert.True(Shows("Could not load level data. Please try again soon."));
+			Go("click OK", "TopRatedLevels");
+			Assert.True(Shows("Unable to connect to the Level Portal. This feature requires a network connection."));
+
+			StartWith(null, "bob");
+			NewLevel("Hill");
+			Submit();
+			Assert.True(Shows("Failure checking level name. Please make sure you're connected to the Internet."));
+			Assert.False(GUIDialogs.Singleton.ShowProgressDialog);
+		}
+	}
+}
