@@ -11,6 +11,10 @@ namespace Player
 			GameObject root = Scene.Prefab("LevelSelect", "LevelSelect", typeof(LevelSelect));
 			LevelSelect select = root.GetComponent<LevelSelect>();
 			Scene.Child(root, "LevelListBackground");
+			// the parts that slide in at the end of a run
+			Scene.Child(root, "TopBanner");
+			Scene.Child(root, "CenterArea");
+			Scene.Child(root, "BottomBanner");
 
 			select.trophyCase = TrophyCase(root);
 			select.nextMedalRegion = NextMedalRegion(root, select.trophyCase);
