@@ -59,7 +59,7 @@ namespace Player
 				{
 					f.SetValue(holder, "");
 				}
-				else if (Kept(type) && type.IsClass)
+				else if (Kept(type) && type.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(type))
 				{
 					object value = Activator.CreateInstance(type, true);
 					WireFields(value, owner);

@@ -108,6 +108,12 @@ namespace Player
 				case "release":
 					Host.MouseButton(0, parts[0] == "press");
 					break;
+				case "tap":
+					// a quick click: down for one frame
+					Host.MouseButton(0, true);
+					Frame();
+					Host.MouseButton(0, false);
+					break;
 				case "scroll":
 					float delta;
 					if (float.TryParse(arg, out delta)) Host.Scroll(new Vector2(0f, delta));
@@ -120,9 +126,17 @@ namespace Player
 					Phone(arg);
 					break;
 				default:
-					// the scene's own GUIController where none is the shared one (the Brass Monkey controller's)
+					// the scene's own GUIController where none is the shared one (the Brass Monkey controller's); while the shared
+					// one takes no input, another running one that does takes the click (the game's HUD in the level editor's test play)
 					GUIController gui = GUIController.sharedInstance;
 					if (gui == null) gui = (GUIController)UnityEngine.Object.FindObjectOfType(typeof(GUIController));
+					if (gui != null && !gui.InputEnabled)
+					{
+						foreach (GUIController other in UnityEngine.Object.FindObjectsOfType(typeof(GUIController)))
+						{
+							if (other.enabled && other.InputEnabled) gui = other;
+						}
+					}
 					if (gui == null) Say("no menu takes \"" + parts[0] + "\" here");
 					else
 					{

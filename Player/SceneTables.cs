@@ -12,6 +12,7 @@ namespace Player
 				case "Loader": LoaderScene.Build(); break;
 				case "MainMenu": MainMenuScene.Build(); break;
 				case "GameLevel": GameLevelScene.Build(); break;
+				case "LevelEditorScene": LevelEditorScene.Build(); break;
 				case "BrassMonkeyController": BrassMonkeyControllerScene.Build(); break;
 				default: Debug.LogError("Scene '" + name + "' has no table in the Player"); break;
 			}

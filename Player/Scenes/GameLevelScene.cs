@@ -36,8 +36,10 @@ namespace Player
 
 			GameObject camera = Scene.Root("Main Camera", typeof(Camera), typeof(TruckCamera));
 			camera.tag = "MainCamera";
-			// the level runs along z; the camera stands aside on x, looking back at it
+			// the level runs along z; the camera stands aside on x, looking back at it, in perspective (the level editor
+			// zooms by moving it nearer)
 			camera.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
+			camera.camera.orthographic = false;
 			TruckCamera follow = camera.GetComponent<TruckCamera>();
 			follow.smoothTime = 0.3f;
 			follow.offset = new Vector3(30f, 2f, 8f);
@@ -52,34 +54,51 @@ namespace Player
 			Cargo(car);
 		}
 
-		// the HUD: its own camera, the cargo count, the pause button, the pause and car-flip menus, the progress bar
+		// the HUD: its own camera, the cargo count, the pause button, the pause and car-flip menus, the progress bar.
+		// The HUD camera looks along x at the pieces Depth ahead of it (the screen's right is -z, its top +y); the code
+		// puts HUD pieces there (GameGUIController's offscreen positions, the level editor's tabs).
+		const float Depth = 108f;
+
 		static GameGUIController Hud()
 		{
 			GameObject hud = Scene.Root("HUD", typeof(GameGUIController));
 			hud.transform.position = new Vector3(0f, 200f, 0f);
 			GameGUIController gui = hud.GetComponent<GameGUIController>();
 			gui.cam = HudChild(hud, "HUDCamera", typeof(Camera)).camera;
+			gui.cam.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+			gui.cam.orthographicSize = 8f;
 			gui.cameraMoveAxes = new Int3(0, 0, 0);
 
 			gui.bottomHUD = HudChild(hud, "BottomHUD", typeof(Animation));
+			gui.bottomHUD.transform.localPosition = new Vector3(Depth, -7f, 0f);
+			// the level editor hides and shows the bottom HUD and the pause button by these clips
+			gui.bottomHUD.animation.clips.AddRange(new[] { Clip("gameHUDHide"), Clip("gameHUDShow") });
 			gui.numCaughtImmigrantsText = HudChild(gui.bottomHUD, "cargoCount", typeof(TextMesh), typeof(Animation)).GetComponent<TextMesh>();
 			gui.numCaughtImmigrantsText.text = "0";
 			// a "+1" or "-1" that its animation shows by the count; hidden until used
 			gui.immigrantCountFXPrefab = Scene.Prefab("immigrantCountFX", null, typeof(TextMesh), typeof(Animation));
 			gui.immigrantCountFXPrefab.renderer.enabled = false;
 			gui.initialFXCount = 2;
+			// the pause button at the top left
 			gui.pauseParentT = HudChild(hud, "Pause", typeof(Animation)).transform;
+			gui.pauseParentT.localPosition = new Vector3(Depth, 7f, 9.5f);
+			gui.pauseParentT.animation.clips.AddRange(new[] { Clip("gamePauseButtonAppear"), Clip("gamePauseButtonDisappear") });
 			MenuButton(gui.pauseParentT.gameObject, "pause");
-			HudChild(hud, "TopHUD", typeof(Animation));
-			HudChild(hud, "ProgressBar", typeof(LevelProgress));
+			HudChild(hud, "TopHUD", typeof(Animation)).transform.localPosition = new Vector3(Depth, 7f, 0f);
+			HudChild(hud, "ProgressBar", typeof(LevelProgress)).transform.localPosition = new Vector3(Depth, 6f, 0f);
 
 			// the menus slide down from above the HUD when shown
-			gui.menuVisiblePosition = gui.menuVisiblePositioniPhone = hud.transform.position;
-			gui.menuHiddenPosition = gui.menuHiddenPositioniPhone = hud.transform.position + new Vector3(0f, 20f, 0f);
+			gui.menuVisiblePosition = gui.menuVisiblePositioniPhone = hud.transform.position + new Vector3(Depth, 0f, 0f);
+			gui.menuHiddenPosition = gui.menuHiddenPositioniPhone = hud.transform.position + new Vector3(Depth, 20f, 0f);
 			gui.menuMoveTime = 0.5f;
 			gui.pauseMenu = Menu(hud, "PauseMenu", gui.menuHiddenPosition, "resume", "restart", "backtomenu", "backtolevelselect");
 			gui.carFlipMenu = Menu(hud, "CarFlipMenu", gui.menuHiddenPosition, "restart", "backtomenu", "backtolevelselect");
 			return gui;
+		}
+
+		internal static AnimationClip Clip(string name)
+		{
+			return new AnimationClip(name, 0.5f);
 		}
 
 		static GameObject HudChild(GameObject parent, string name, params System.Type[] components)
@@ -194,14 +213,39 @@ namespace Player
 			for (int i = 0; i < Immigrants; i++)
 			{
 				GameObject immigrant = Scene.Child(all, "Immigrant" + i, typeof(Rigidbody), typeof(BoxCollider), typeof(ConfigurableJoint),
-					typeof(ConstantForce), typeof(MeshRenderer), typeof(Immigrant));
+					typeof(ConstantForce), typeof(MeshRenderer), typeof(Immigrant), typeof(Ride));
 				immigrant.layer = Layers.immigrantLayer;
 				immigrant.transform.position = car.transform.position + new Vector3(0f, 1f, -1.6f + 0.5f * (i % 3)) + new Vector3(0f, 0.6f * (i / 3), 0f);
 				immigrant.GetComponent<Immigrant>().audioIdx = i;
-				// No physics runs here, so a rigidbody's velocity stays what it is set to. In the game the immigrants ride a
-				// bouncing truck and are never quite at rest; Immigrant's stuck check (a velocity of exactly zero for 0.3 s)
-				// would otherwise kill them all during the countdown. They get the small motion of that ride.
-				immigrant.rigidbody.velocity = new Vector3(0f, 0.05f, 0f);
+			}
+		}
+
+		// No physics runs here, so a rigidbody's velocity stays what it is set to. In the game the immigrants ride a
+		// bouncing truck and are never quite at rest while physics moves them; Immigrant's stuck check (a velocity of
+		// exactly zero for 0.3 s) would otherwise kill them all at the start. This stands for that ride: the small motion
+		// physics gives them when the level starts, and again each time the level editor's test play sets them moving
+		// (its return to editing puts them back at rest).
+		internal class Ride : MonoBehaviour
+		{
+			void Start()
+			{
+				Move();
+				if (Utilities.IsLevelEditor) LevelEditor.singleton.LevelEditorModeChanged += Moved;
+			}
+
+			void Moved(bool editModeEntered)
+			{
+				if (!editModeEntered) Move();
+			}
+
+			void Move()
+			{
+				rigidbody.velocity = new Vector3(0f, 0.05f, 0f);
+			}
+
+			void OnDestroy()
+			{
+				if (LevelEditor.singleton != null) LevelEditor.singleton.LevelEditorModeChanged -= Moved;
 			}
 		}
 	}

@@ -177,6 +177,10 @@ namespace UnityEngine
 				if (req.m_Type0 != null && (object)GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			}
 			Component c = CreateComponent(componentType);
+			// as Unity, a collider added to an object with a mesh takes its shape from the mesh
+			Collider collider = c as Collider;
+			MeshFilter filter = GetComponent<MeshFilter>();
+			if ((object)collider != null && filter && filter.m_Mesh) collider.Fit(filter.m_Mesh);
 			Engine.Added(c);
 			return c;
 		}

@@ -129,6 +129,9 @@ namespace UnityEngine
 
 		// a unit box at the transform, when the collider has no shape of its own here
 		internal virtual Bounds LocalBox() { return new Bounds(Vector3.zero, Vector3.one); }
+
+		// takes the shape of the mesh of the object it is added to
+		internal virtual void Fit(Mesh mesh) { }
 	}
 
 	public class BoxCollider : Collider
@@ -141,6 +144,12 @@ namespace UnityEngine
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
 
 		internal override Bounds LocalBox() { return new Bounds(m_Center, m_Size); }
+
+		internal override void Fit(Mesh mesh)
+		{
+			m_Center = mesh.m_Bounds.center;
+			m_Size = mesh.m_Bounds.size;
+		}
 	}
 
 	public class MeshCollider : Collider
@@ -152,6 +161,8 @@ namespace UnityEngine
 		public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
 
 		internal override Bounds LocalBox() { return m_SharedMesh ? m_SharedMesh.m_Bounds : base.LocalBox(); }
+
+		internal override void Fit(Mesh mesh) { m_SharedMesh = mesh; }
 	}
 
 	public struct ContactPoint

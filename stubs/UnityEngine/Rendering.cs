@@ -1,7 +1,7 @@
 // Part of the stand-in of the Unity engine (UnityEngine.dll).
 // Covers rendering as data holders that keep what is set (nothing is drawn): Renderer, MeshRenderer, MeshFilter,
 // Mesh, Material, Texture, Texture2D, TextureFormat, Font, TextMesh, GUITexture, ParticleEmitter, Gizmos;
-// and Camera with real orthographic math between world, viewport and screen.
+// and Camera with real orthographic or perspective math between world, viewport and screen.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -82,7 +82,7 @@ namespace UnityEngine
 			get
 			{
 				MeshFilter filter = GetComponent<MeshFilter>();
-				Bounds local = filter && filter.mesh ? filter.mesh.m_Bounds : new Bounds(Vector3.zero, Vector3.one);
+				Bounds local = filter && filter.m_Mesh ? filter.m_Mesh.m_Bounds : new Bounds(Vector3.zero, Vector3.one);
 				return Geometry.WorldBox(transform, local);
 			}
 		}
@@ -97,9 +97,25 @@ namespace UnityEngine
 	{
 		internal MeshFilter() { }
 
-		Mesh m_Mesh;
+		internal Mesh m_Mesh;
+		// the copy made by .mesh for this filter, as Unity: a mesh shared with a prefab or other objects is copied on first access
+		[System.NonSerialized] Mesh instance;
 
-		public Mesh mesh { get { return m_Mesh; } set { m_Mesh = value; } }
+		public Mesh mesh
+		{
+			get
+			{
+				if (m_Mesh && !ReferenceEquals(instance, m_Mesh))
+				{
+					Mesh copy = (Mesh)m_Mesh.MemberwiseCopy();
+					copy.destroyed = false;
+					copy.m_name = m_Mesh.m_name + " Instance";
+					m_Mesh = instance = copy;
+				}
+				return m_Mesh;
+			}
+			set { m_Mesh = instance = value; }
+		}
 	}
 
 	public sealed class Mesh : Object
@@ -290,21 +306,31 @@ namespace UnityEngine
 			}
 		}
 
-		float HalfHeight { get { return m_OrthographicSize; } }
-		float HalfWidth { get { return m_PixelRect.height == 0f ? 0f : m_OrthographicSize * m_PixelRect.width / m_PixelRect.height; } }
+		// orthographic unless a scene's table makes it a perspective camera (Unity's default camera: a 60 degree view)
+		internal bool orthographic = true;
+		internal float fieldOfView = 60f;
+		const float NearClip = 0.3f;
+
+		// half the view's height and width at that depth in front of the camera
+		float HalfHeight(float depth)
+		{
+			return orthographic ? m_OrthographicSize : depth * (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+		}
+
+		float HalfWidth(float depth) { return m_PixelRect.height == 0f ? 0f : HalfHeight(depth) * m_PixelRect.width / m_PixelRect.height; }
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
 			Transform t = transform;
 			Vector3 local = Quaternion.Rotate(Quaternion.Inverse(t.rotation), position - t.position);
-			float w = HalfWidth, h = HalfHeight;
+			float w = HalfWidth(local.z), h = HalfHeight(local.z);
 			return new Vector3(w == 0f ? 0.5f : local.x / (2f * w) + 0.5f, h == 0f ? 0.5f : local.y / (2f * h) + 0.5f, local.z);
 		}
 
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			Transform t = transform;
-			Vector3 local = new Vector3((position.x - 0.5f) * 2f * HalfWidth, (position.y - 0.5f) * 2f * HalfHeight, position.z);
+			Vector3 local = new Vector3((position.x - 0.5f) * 2f * HalfWidth(position.z), (position.y - 0.5f) * 2f * HalfHeight(position.z), position.z);
 			return t.position + Quaternion.Rotate(t.rotation, local);
 		}
 
@@ -323,10 +349,13 @@ namespace UnityEngine
 
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
-		// from the point on the camera's plane, along its forward
+		// orthographic: from the point on the camera's plane, along its forward; perspective: from the camera through
+		// the point on the near plane
 		public Ray ViewportPointToRay(Vector3 position)
 		{
-			return new Ray(ViewportToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
+			if (orthographic) return new Ray(ViewportToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
+			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, NearClip));
+			return new Ray(near, near - transform.position);
 		}
 
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }

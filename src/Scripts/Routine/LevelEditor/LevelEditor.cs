@@ -1068,7 +1068,6 @@ public class LevelEditor : MonoBehaviour
 
         newLevelObj = null;
 
-        levelObj.WriteData();
         SaveLevel();
 
         //doing this because we need a fresh level object for these default levels;
