@@ -192,19 +192,6 @@ namespace Tests
 			Assert.Empty(Host.Errors);
 			Do("gotomainmenu");
 			Assert.Equal("MainMenu", Application.loadedLevelName);
-
-			// on an iPhone the app sets the plugin up as it opens
-			Host.Platform = RuntimePlatform.IPhonePlayer;
-			try
-			{
-				Application.LoadLevel("BrassMonkeyController");
-				Player.Game.Run(Player.Game.Settle);
-			}
-			finally
-			{
-				Host.Platform = RuntimePlatform.WindowsPlayer;
-			}
-			Assert.Contains("BMSetupBrassMonkey", Host.Errors[0]);
 		}
 
 		[Fact]

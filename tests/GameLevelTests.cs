@@ -197,10 +197,16 @@ namespace Tests
 			Assert.InRange(Mathf.DeltaAngle(angle, sign.eulerAngles.y), 89f, 91f);
 			Do("wait 1.5", "keydown RightArrow");
 
-			// the rocket and the net (fired by a shake or the phone); once a run
+			// a shake does nothing until the truck drives through the rocket sign; then it fires the rocket and the net, once
+			Powerup powerup = GameObject.Find("/Car").GetComponent<Powerup>();
+			GameInput.singleton.Activate();
+			Do("wait 0.5");
+			Assert.False(powerup.cargoNet.renderer.enabled);
+			Assert.Equal(new[] { 15f, 15f }, Drive);
+			Do("send OnTriggerEnter /Car /Level/rocket(Clone)", "send OnTriggerEnter /Level/rocket(Clone) /Car");
+			Assert.Null(GameObject.Find("rocket(Clone)"));
 			GameInput.singleton.Activate();
 			Do("wait 1");
-			Powerup powerup = GameObject.Find("/Car").GetComponent<Powerup>();
 			Assert.True(powerup.cargoNet.renderer.enabled);
 			Assert.Equal(new[] { 30f, 30f }, Drive);
 			Do("wait 5");
@@ -226,8 +232,7 @@ namespace Tests
 			// the truck sets off the rest; an immigrant does not
 			Do("send OnTriggerEnter /Level/birds(Clone) /allImmigrants/Immigrant0");
 			Assert.False(GameObject.Find("birds(Clone)/bird0").GetComponent<SheetSingleAnimation>().isEnabled);
-			foreach (string prop in new[] { "rocket", "elevator", "birds", "squirrel", "jumpPlatform" }) Do("send OnTriggerEnter /Level/" + prop + "(Clone) /Car");
-			Assert.Null(GameObject.Find("rocket(Clone)"));
+			foreach (string prop in new[] { "elevator", "birds", "squirrel", "jumpPlatform" }) Do("send OnTriggerEnter /Level/" + prop + "(Clone) /Car");
 			Do("wait 3.5");
 			Assert.Equal(8f, GameObject.Find("elevator(Clone)/platform").transform.position.y, 0);
 			Assert.Equal(5f, GameObject.Find("jumpPlatform(Clone)/platform").transform.position.y, 0);

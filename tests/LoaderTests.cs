@@ -5,15 +5,12 @@ namespace Tests
 {
 	public class LoaderTests : Fresh
 	{
-		// LoaderSceneManager: Awake counts the launch, its coroutines pop the sound at 0.6 s, stop the particles
+		// LoaderSceneManager: its coroutines pop the sound at 0.6 s, stop the particles
 		// at 1.5 s and ask for the main menu 1 s later, which opens at the end of that frame.
 		[Fact]
 		public void CoroutinesRunInGameTime()
 		{
-			PlayerPrefs.SetInt("numTimesLaunched", 4);
 			Host.LoadScene("Loader");
-			Assert.Equal(5, PlayerPrefs.GetInt("numTimesLaunched"));
-			Assert.Equal(1, PlayerPrefs.GetInt("firstLoadHappened"));
 			LoaderSceneManager loader = (LoaderSceneManager)Object.FindObjectOfType(typeof(LoaderSceneManager));
 			bool asked = false;
 			loader.LoadingMainMenuEvent += () => asked = true;

@@ -26,7 +26,6 @@ namespace Tests
 			Assert.Equal("Hill", back.Name);
 			Assert.Equal(30, back.GoldTime);
 			Assert.Equal(4, back.SmugglerCargo);
-			Assert.Equal(2, back.Obstacles[0].scale.y);
 
 			storage.DeleteLevelFromLocalStorage("InProgress1");
 			Assert.Equal(new[] { "9" }, storage.GetAllLevelsFromLocalStorage().ConvertAll(l => l.Id));

@@ -99,26 +99,17 @@ namespace Tests
 			Launch();
 		}
 
-		// a new level in My Levels, named and described
-		static void NewLevel(string name)
+		// a new level in My Levels, opened in the level editor, named and submitted in its Settings & Submission dialog
+		static void SubmitNewLevel(string name)
 		{
-			Go("startgame", "MyLevels", "NewLevel", "click Desert");
-			Describe(name, "up");
+			Go("startgame", "MyLevels", "NewLevel", "click Desert", "edit", "wait 3", "SettingsAndSubmission",
+				"type nameField " + name, "type descriptionField up", "click Submit Level");
 		}
 
-		// as the settings and submission dialog saves them, then the level editor its data
-		static void Describe(string name, string description)
+		// the portal's newest levels, as it lists them
+		string Newest()
 		{
-			Controller.EditName = name;
-			Controller.EditShortDescription = description;
-			Controller.EditData = LevelSerializer.LevelToString(Controller.selectedLevel);
-		}
-
-		// the dialog's Submit Level, past its checks (it saves the level through the level editor first)
-		static void Submit()
-		{
-			Controller.SubmitLevel();
-			Go("wait 0.1");
+			return http.GetStringAsync(Api + "levels/getList/newest:/.xml").Result;
 		}
 
 		[Fact]
@@ -129,8 +120,7 @@ namespace Tests
 			{
 				Seed("ann", "Ramp");
 				StartWith(prefs);
-				NewLevel("Hill");
-				Submit();
+				SubmitNewLevel("Hill");
 				Assert.True(Shows("Choose your username"));
 				Go("type  ab", "click Save");
 				Assert.True(Shows("Please choose a username that has at least 3 characters and less than 14 characters."));
@@ -141,7 +131,12 @@ namespace Tests
 				string id = PlayerPrefs.GetString("levelLobbyUserID");
 				Assert.Equal("bob", PlayerPrefs.GetString("levelLobbyUsername"));
 				Assert.True(Guid.TryParse(id, out Guid _));
-				Assert.Equal(id, Controller.selectedLevel.UserID);
+				LevelObject hill = Controller.selectedLevel;
+				Assert.Equal("2", hill.Id);
+				Assert.Equal(LevelObject.StatusType.Submitted, hill.Status);
+				Assert.Equal(id, hill.UserID);
+				Assert.Equal(1, PlayerPrefs.GetInt("submitLevelAchievement"));
+				Assert.Contains("<id>2</id><author>bob</author><name>Hill</name><shortdescription>up</shortdescription>", Newest());
 				Assert.Empty(Host.Errors);
 
 				// the level's local copy gone: after a restart the user's levels come from the portal
@@ -160,41 +155,28 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SubmissionChecksTheNameTakesTheServerIdAndUpdates()
+		public void SubmissionChecksTheNameAndAnEditUpdatesTheLevel()
 		{
 			Seed("ann", "Ramp");
 			Seed("bob");
 			StartWith(null, "bob");
-			Go("startgame", "MyLevels", "NewLevel", "click Desert");
-			GUIDialogs.Singleton.ShowSubmitDialog = true; // the level editor's Settings & Submission button
-			Go("type nameField Tutorial", "type descriptionField up", "click Submit Level");
+			SubmitNewLevel("Tutorial");
 			Assert.True(Shows("A game level by the name Tutorial already exists."));
 			Go("click OK", "type nameField Ramp", "type bronzeField 0", "click Submit Level");
 			Assert.True(Shows("Bronze medal time should be a positive number."));
-			Go("click OK", "click Cancel");
-
-			Describe("ramp ", "up");
-			Submit();
+			Go("click OK", "type nameField ramp ", "type bronzeField 60", "click Submit Level");
 			Assert.True(Shows("Level name already exists in the Level Portal. Please choose a different level name."));
-			Describe("Hill", "up");
-			Go("click OK");
-			Submit();
+			Go("click OK", "type nameField Hill", "click Submit Level");
 			Assert.True(Shows("Level successfully submitted."));
-			LevelObject hill = Controller.selectedLevel;
-			Assert.Equal("2", hill.Id);
-			Assert.Equal(LevelObject.StatusType.Submitted, hill.Status);
-			Assert.Equal("bob-id", hill.UserID);
-			Assert.Equal(1, PlayerPrefs.GetInt("submitLevelAchievement"));
 
 			// an edit goes to the same level on the portal
-			Describe("Hill", "steeper");
+			Go("click OK", "SettingsAndSubmission", "type descriptionField steeper", "click Save");
 			Assert.Equal(LevelObject.StatusType.SubmittedWithLocalChanges, Controller.selectedLevel.Status);
-			Go("click OK");
-			Submit();
+			Go("SettingsAndSubmission", "click Submit Level");
 			Assert.True(Shows("Level successfully submitted."));
-			Go("click OK", "LevelPortal", "wait 3", "NewestLevels");
-			Assert.Equal(new[] { "Hill", "Ramp" }, Lines());
-			Assert.Equal("steeper", Select.levelDescriptionText.text);
+			string newest = Newest();
+			Assert.Contains("<id>2</id><author>bob</author><name>Hill</name><shortdescription>steeper</shortdescription>", newest);
+			Assert.DoesNotContain("<id>3</id>", newest);
 		}
 
 		[Fact]
@@ -316,8 +298,7 @@ namespace Tests
 			Assert.True(Shows("Unable to connect to the Level Portal. This feature requires a network connection."));
 
 			StartWith(null, "bob");
-			NewLevel("Hill");
-			Submit();
+			SubmitNewLevel("Hill");
 			Assert.True(Shows("Failure checking level name. Please make sure you're connected to the Internet."));
 			Assert.False(GUIDialogs.Singleton.ShowProgressDialog);
 		}

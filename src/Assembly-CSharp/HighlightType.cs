@@ -1,8 +1,6 @@
 // The value indexes LevelSelect_Overlay.highlightMaterials.
-// All (0) darkens the whole overlay, as ResetHighlightArea does with highlightMaterials[0];
-// Area cuts the overlay around the bounds given to SetHighlightArea.
+// All (0) darkens the whole overlay, as ResetHighlightArea does with highlightMaterials[0].
 public enum HighlightType
 {
-	All,
-	Area
+	All
 }

@@ -90,8 +90,6 @@ namespace UnityEngine
 			return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
 		}
 
-		internal static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-
 		internal static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		internal static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
@@ -242,11 +240,6 @@ namespace UnityEngine
 				v.y + q.w * ty + (q.z * tx - q.x * tz),
 				v.z + q.w * tz + (q.x * ty - q.y * tx));
 		}
-
-		public override string ToString()
-		{
-			return "(" + Mathf.F1(x) + ", " + Mathf.F1(y) + ", " + Mathf.F1(z) + ", " + Mathf.F1(w) + ")";
-		}
 	}
 
 	public struct Mathf
@@ -372,12 +365,6 @@ namespace UnityEngine
 		{
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 		}
-
-		public override string ToString()
-		{
-			return "(x:" + m_x.ToString("F2", CultureInfo.InvariantCulture) + ", y:" + m_y.ToString("F2", CultureInfo.InvariantCulture)
-				+ ", width:" + m_width.ToString("F2", CultureInfo.InvariantCulture) + ", height:" + m_height.ToString("F2", CultureInfo.InvariantCulture) + ")";
-		}
 	}
 
 	public struct Color
@@ -400,12 +387,6 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-		public override string ToString()
-		{
-			return "RGBA(" + r.ToString("F3", CultureInfo.InvariantCulture) + ", " + g.ToString("F3", CultureInfo.InvariantCulture) + ", "
-				+ b.ToString("F3", CultureInfo.InvariantCulture) + ", " + a.ToString("F3", CultureInfo.InvariantCulture) + ")";
-		}
 	}
 
 	public struct Bounds
@@ -441,11 +422,6 @@ namespace UnityEngine
 			Encapsulate(bounds.min);
 			Encapsulate(bounds.max);
 		}
-
-		public override string ToString()
-		{
-			return "Center: " + m_center + ", Extents: " + m_extents;
-		}
 	}
 
 	public struct Matrix4x4
@@ -474,11 +450,6 @@ namespace UnityEngine
 			this.origin = origin;
 			float m = direction.magnitude;
 			this.direction = m > 1e-12f ? direction * (1f / m) : direction;
-		}
-
-		public override string ToString()
-		{
-			return "Origin: " + origin + ", Dir: " + direction;
 		}
 	}
 

@@ -51,8 +51,6 @@ namespace UnityEngine
 
 		public static implicit operator bool(Object exists) { return (object)exists != null && !exists.destroyed; }
 
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
 		internal Object MemberwiseCopy() { return (Object)MemberwiseClone(); }
 
 		public static Object Instantiate(Object original) { return Engine.Instantiate(original, false, Vector3.zero, Quaternion.identity); }

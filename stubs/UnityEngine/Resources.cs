@@ -52,7 +52,5 @@ namespace UnityEngine
 		}
 
 		public byte[] bytes { get { return m_bytes; } }
-
-		public override string ToString() { return text; }
 	}
 }

@@ -1,11 +1,11 @@
 using UnityEngine;
 
 // The truck's powerup: a net over the cargo that holds the immigrants in, with a rocket boost
-// (or the net alone). One a run: fired by GameInput (shake, double tap, the phone's button),
-// ended by the Rocket, which clears powerupAccrued and calls DisablePowerupFinished.
+// (or the net alone). Accrued by driving through a rocket sign; fired by GameInput (shake, double tap,
+// the phone's button), ended by the Rocket, which clears powerupAccrued and calls DisablePowerupFinished.
 public class Powerup : MonoBehaviour {
 
-	public bool powerupAccrued = true;
+	public bool powerupAccrued;
 	public Rocket rocket;
 	public GameObject cargoNet;
 	public bool cargoNetOnly;
@@ -24,7 +24,14 @@ public class Powerup : MonoBehaviour {
 	void HandleLevelEditorModeChanged(bool editModeEntered)
 	{
 		if (!editModeEntered) {
-			powerupAccrued = true; // a new run
+			powerupAccrued = false; // a new run
+		}
+	}
+
+	void OnTriggerEnter(Collider col)
+	{
+		if (col.gameObject.name.StartsWith("rocket")) {
+			powerupAccrued = true;
 		}
 	}
 

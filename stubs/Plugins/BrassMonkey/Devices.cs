@@ -28,6 +28,8 @@ namespace BrassMonkey.Devices
 		internal static DeviceStore instance;
 		List<BMDevice> devices = new List<BMDevice>();
 
+		DeviceStore() { }
+
 		public static DeviceStore GetInstance()
 		{
 			if (instance == null) {
@@ -57,6 +59,8 @@ namespace BrassMonkey.Devices
 		IDiscoveryService discovery;
 		bool discovering;
 		internal List<TouchDevice> waiting = new List<TouchDevice>();	// phones announced, not found yet
+
+		DeviceManager() { }
 
 		public static DeviceManager GetInstance()
 		{

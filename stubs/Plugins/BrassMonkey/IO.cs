@@ -66,6 +66,8 @@ namespace BrassMonkey.IO
 		bool established;
 		List<BMDevice> devices = new List<BMDevice>();	// connected through this connection
 
+		SmartConnection() { }
+
 		public event DeviceConnectionStateEvent DeviceStateChange;
 		public event ServerErrorEvent ServerError;
 
