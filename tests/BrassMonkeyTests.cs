@@ -151,20 +151,28 @@ namespace Tests
 			Assert.True(Shows("  Ann"));
 		}
 
+		// another copy of the game holds the server's port (the discovery service's listen port, 9051)
 		[Fact]
 		public void ReconnectAfterThePortWasTaken()
 		{
-			SmartConnection.PortInUse = true;
-			Launch();
-			Assert.Same(Detection.bmLogoErrorMat, Icon);
-			Do("BMIcon");
-			Assert.True(Shows("FATAL ERROR"));
-			Assert.True(Shows("This connection is already bound.\n  Make sure only one instance of the game\n is running or try and\n restart your browser."));
-			// still taken: the new try fails too
-			Do("click Reconnect", "wait 5");
-			Assert.Empty(Host.Screen);
+			System.Net.Sockets.TcpListener other = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 9051);
+			other.Start();
+			try
+			{
+				Launch();
+				Assert.Same(Detection.bmLogoErrorMat, Icon);
+				Do("BMIcon");
+				Assert.True(Shows("FATAL ERROR"));
+				Assert.True(Shows("This connection is already bound.\n  Make sure only one instance of the game\n is running or try and\n restart your browser."));
+				// still taken: the new try fails too
+				Do("click Reconnect", "wait 5");
+				Assert.Empty(Host.Screen);
+			}
+			finally
+			{
+				other.Stop();
+			}
 
-			SmartConnection.PortInUse = false;
 			Do("BMIcon", "click Reconnect", "wait 4");
 			Assert.True(Shows("Establishing Connection"));
 			Do("wait 1");

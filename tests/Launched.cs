@@ -25,6 +25,7 @@ namespace Tests
 		protected static void Launch()
 		{
 			foreach (KeyValuePair<FieldInfo, object> field in AtStart) field.Key.SetValue(null, field.Value);
+			BrassMonkey.Phones.Reset();	// the SDK as at its start: the last run's connection lets go of its port
 			Player.Game.Start();
 		}
 

@@ -56,7 +56,7 @@ namespace BrassMonkey.Devices
 	public class DeviceManager
 	{
 		internal static DeviceManager instance;
-		IDiscoveryService discovery;
+		internal IDiscoveryService discovery;
 		bool discovering;
 		internal List<TouchDevice> waiting = new List<TouchDevice>();	// phones announced, not found yet
 

@@ -1,7 +1,11 @@
 // Stands in for the Brass Monkey SDK (namespace BrassMonkey.IO): a phone is a device, and no phone is here.
-// The connection is local (no network, no sockets): it links the game's device with the phone stand-ins.
+// The connection links the game's device with the phone stand-ins in this process; it holds the server's port
+// (a listening socket on 127.0.0.1), so a second copy of the game finds the port taken, as with the SDK.
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using BrassMonkey.Devices;
+using BrassMonkey.Discovery;
 using BrassMonkey.Util.Logging;
 
 namespace BrassMonkey.IO
@@ -62,8 +66,8 @@ namespace BrassMonkey.IO
 	public class SmartConnection : INetConnection
 	{
 		internal static SmartConnection current;
-		internal static bool PortInUse;	// another instance of the game holds the server's port
 		bool established;
+		Socket server;	// the server's port, held while the connection is established
 		List<BMDevice> devices = new List<BMDevice>();	// connected through this connection
 
 		SmartConnection() { }
@@ -85,16 +89,25 @@ namespace BrassMonkey.IO
 			ServerError = null;
 		}
 
-		// Fails with the socket error "address in use" while the port is held (PortInUse).
+		// Binds the server's port: the discovery service's listen port (9051 as the game starts it), the port this end
+		// listens on; the broadcast port (9050) is where announcements go out to, not one held here. Another process
+		// holding it (a second copy of the game) fails the bind: a socket error, reported with its Winsock code.
 		public bool EstablishConnection()
 		{
-			if (PortInUse) {
+			int port = ((UDPDiscoveryService)DeviceManager.GetInstance().discovery).listenPort;
+			Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+			try {
+				socket.Bind(new IPEndPoint(IPAddress.Loopback, port));
+				socket.Listen(1);
+			} catch (SocketException e) {
+				socket.Close();
 				if (ServerError != null) {
-					ServerError(new BrassMonkeySocketException { type = BrassMonkeyException.SOCKET_ERROR, message = "Address already in use",
-						exception = new WinsockException(System.Net.Sockets.SocketError.AddressAlreadyInUse) });
+					ServerError(new BrassMonkeySocketException { type = BrassMonkeyException.SOCKET_ERROR, message = e.Message,
+						exception = new WinsockException(e.SocketErrorCode) });
 				}
 				return false;
 			}
+			server = socket;
 			established = true;
 			return true;
 		}
@@ -114,6 +127,10 @@ namespace BrassMonkey.IO
 		public void Dispose()
 		{
 			established = false;
+			if (server != null) {
+				server.Close();
+				server = null;
+			}
 			foreach (BMDevice device in devices.ToArray()) {
 				device.UpdateConnectionState(ConnectionState.DISCONNECTED);
 			}

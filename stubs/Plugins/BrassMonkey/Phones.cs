@@ -11,15 +11,16 @@ namespace BrassMonkey
 	{
 		static int count;
 
-		// As a new process has it: no phone, no connection, no discovery, the port free.
+		// As a new process has it: no phone, no connection (its port let go), no discovery.
 		internal static void Reset()
 		{
 			count = 0;
+			Util.Logging.LoggerFactory.logger = null;
+			if (SmartConnection.current != null) {
+				SmartConnection.current.Dispose();
+			}
 			DeviceStore.instance = null;
 			DeviceManager.instance = null;
-			SmartConnection.current = null;
-			SmartConnection.PortInUse = false;
-			Util.Logging.LoggerFactory.logger = null;
 		}
 
 		// The phone announces itself; discovery finds it (AVAILABLE) while it runs.
