@@ -156,16 +156,24 @@ namespace Player
 			return !Host.QuitRequested;
 		}
 
-		// Frames for that long; then, while a download or a scene load is under way, more frames (up to 30 s).
+		// Frames for that long; then more frames (up to 30 s) until no download or scene load has been under way for a
+		// few frames, as the reply to one download may start the next.
 		public static void Run(float seconds)
 		{
+			const int quiet = 10;
 			int frames = Math.Max(1, (int)Math.Round(seconds / Host.FrameStep));
-			for (int i = 0; i < frames; i++) Frame();
-			Stopwatch clock = Stopwatch.StartNew();
-			while (Host.Busy && clock.Elapsed.TotalSeconds < 30)
+			int idle = 0;
+			for (int i = 0; i < frames; i++)
 			{
-				Thread.Sleep(2);
 				Frame();
+				idle = Host.Busy ? 0 : idle + 1;
+			}
+			Stopwatch clock = Stopwatch.StartNew();
+			while (idle < quiet && clock.Elapsed.TotalSeconds < 30)
+			{
+				if (Host.Busy) Thread.Sleep(2);
+				Frame();
+				idle = Host.Busy ? 0 : idle + 1;
 			}
 		}
 

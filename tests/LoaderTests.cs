@@ -15,16 +15,16 @@ namespace Tests
 			bool asked = false;
 			loader.LoadingMainMenuEvent += () => asked = true;
 
-			Host.Run(0.5f);
+			Player.Game.Run(0.5f);
 			Assert.False(loader.audio.isPlaying);
-			Host.Run(0.2f);
+			Player.Game.Run(0.2f);
 			Assert.True(loader.audio.isPlaying);
 			Assert.True(loader.emitter.emit);
-			Host.Run(0.9f);
+			Player.Game.Run(0.9f);
 			Assert.False(loader.emitter.emit);
-			Host.Run(0.9f);
+			Player.Game.Run(0.9f);
 			Assert.False(asked);
-			Host.Run(0.2f);
+			Player.Game.Run(0.2f);
 			Assert.True(asked);
 			Assert.Equal("MainMenu", Application.loadedLevelName);
 		}

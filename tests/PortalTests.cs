@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
-using System.Threading;
 using LevelPortal;
 using UnityEngine;
 using Xunit;
@@ -30,23 +28,6 @@ namespace Tests
 		static PrimaryController Controller
 		{
 			get { return PrimaryController.Singleton; }
-		}
-
-		// inputs, each followed by frames until no download has run for a while (a reply may start the next request)
-		static void Go(params string[] lines)
-		{
-			foreach (string line in lines)
-			{
-				Player.Game.Do(line);
-				int idle = 0;
-				Stopwatch clock = Stopwatch.StartNew();
-				while (idle < 10 && clock.Elapsed.TotalSeconds < 20)
-				{
-					Host.Step();
-					if (!Host.Busy) idle++;
-					else { idle = 0; Thread.Sleep(1); }
-				}
-			}
 		}
 
 		// another player's game: registers them (id "<user>-id") and submits their levels; returns the levels' ids
@@ -102,7 +83,7 @@ namespace Tests
 		// a new level in My Levels, opened in the level editor, named and submitted in its Settings & Submission dialog
 		static void SubmitNewLevel(string name)
 		{
-			Go("startgame", "MyLevels", "NewLevel", "click Desert", "edit", "wait 3", "SettingsAndSubmission",
+			Do("startgame", "MyLevels", "NewLevel", "click Desert", "edit", "wait 3", "SettingsAndSubmission",
 				"type nameField " + name, "type descriptionField up", "click Submit Level");
 		}
 
@@ -122,11 +103,11 @@ namespace Tests
 				StartWith(prefs);
 				SubmitNewLevel("Hill");
 				Assert.True(Shows("Choose your username"));
-				Go("type  ab", "click Save");
+				Do("type  ab", "click Save");
 				Assert.True(Shows("Please choose a username that has at least 3 characters and less than 14 characters."));
-				Go("click OK", "type  Ann", "click Save");
+				Do("click OK", "type  Ann", "click Save");
 				Assert.True(Shows("This username is already taken. Please choose a different username."));
-				Go("click OK", "type  bob", "click Save");
+				Do("click OK", "type  bob", "click Save");
 				Assert.True(Shows("Level successfully submitted."));
 				string id = PlayerPrefs.GetString("levelLobbyUserID");
 				Assert.Equal("bob", PlayerPrefs.GetString("levelLobbyUsername"));
@@ -142,7 +123,7 @@ namespace Tests
 				// the level's local copy gone: after a restart the user's levels come from the portal
 				PlayerPrefs.DeleteKey("LocalLevelIDList");
 				StartWith(prefs);
-				Go("startgame", "MyLevels");
+				Do("startgame", "MyLevels");
 				Assert.Equal("bob", Controller.UserObj.Username);
 				Assert.True(Controller.IsUserOnlineEnabled);
 				Assert.Equal(new[] { "Hill" }, Lines());
@@ -162,17 +143,17 @@ namespace Tests
 			StartWith(null, "bob");
 			SubmitNewLevel("Tutorial");
 			Assert.True(Shows("A game level by the name Tutorial already exists."));
-			Go("click OK", "type nameField Ramp", "type bronzeField 0", "click Submit Level");
+			Do("click OK", "type nameField Ramp", "type bronzeField 0", "click Submit Level");
 			Assert.True(Shows("Bronze medal time should be a positive number."));
-			Go("click OK", "type nameField ramp ", "type bronzeField 60", "click Submit Level");
+			Do("click OK", "type nameField ramp ", "type bronzeField 60", "click Submit Level");
 			Assert.True(Shows("Level name already exists in the Level Portal. Please choose a different level name."));
-			Go("click OK", "type nameField Hill", "click Submit Level");
+			Do("click OK", "type nameField Hill", "click Submit Level");
 			Assert.True(Shows("Level successfully submitted."));
 
 			// an edit goes to the same level on the portal
-			Go("click OK", "SettingsAndSubmission", "type descriptionField steeper", "click Save");
+			Do("click OK", "SettingsAndSubmission", "type descriptionField steeper", "click Save");
 			Assert.Equal(LevelObject.StatusType.SubmittedWithLocalChanges, Controller.selectedLevel.Status);
-			Go("SettingsAndSubmission", "click Submit Level");
+			Do("SettingsAndSubmission", "click Submit Level");
 			Assert.True(Shows("Level successfully submitted."));
 			string newest = Newest();
 			Assert.Contains("<id>2</id><author>bob</author><name>Hill</name><shortdescription>steeper</shortdescription>", newest);
@@ -188,22 +169,22 @@ namespace Tests
 			Rate("dan", ann[0], 2);
 			Rate("dan", ann[1], 4);
 			StartWith(null);
-			Go("startgame", "LevelPortal", "wait 3");
+			Do("startgame", "LevelPortal", "wait 3");
 			Assert.True(Select.IsSavedBuckets);
 			Assert.True(Select.emptySavedLevelsParent.active);
-			Go("NewestLevels");
+			Do("NewestLevels");
 			Assert.Equal(new[] { "Cliff", "Bumps", "Ramp" }, Lines());
-			Go("TopRatedLevels");
+			Do("TopRatedLevels");
 			Assert.Equal(new[] { "Bumps", "Ramp", "Cliff" }, Lines());
 			Assert.Equal("3.5", Controller.currLevelList[1].Rating);
 
-			Go("SearchLevels");
+			Do("SearchLevels");
 			Assert.True(Shows("Level name or Author name"));
-			Go("type searchField ANN", "click Search");
+			Do("type searchField ANN", "click Search");
 			Assert.Equal(new[] { "Bumps", "Ramp" }, Lines());
-			Go("SearchLevels", "type searchField cli", "click Search");
+			Do("SearchLevels", "type searchField cli", "click Search");
 			Assert.Equal(new[] { "Cliff" }, Lines());
-			Go("SearchLevels", "type searchField zzz", "click Search");
+			Do("SearchLevels", "type searchField zzz", "click Search");
 			Assert.Empty(Lines());
 			Assert.True(Select.noResultsFoundTextRenderer.enabled);
 			Assert.Empty(Host.Errors);
@@ -217,7 +198,7 @@ namespace Tests
 			{
 				Seed("ann", "Ramp");
 				StartWith(prefs);
-				Go("startgame", "LevelPortal", "wait 3", "NewestLevels", "play", "wait 3");
+				Do("startgame", "LevelPortal", "wait 3", "NewestLevels", "play", "wait 3");
 				Assert.Equal("GameLevel", Application.loadedLevelName);
 				Assert.Equal("Ramp", GameController.levelObj.Name);
 				Assert.Equal(LevelObject.LevelTypes.desert, GameController.levelObj.LevelType);
@@ -227,13 +208,13 @@ namespace Tests
 
 				// played before: kept in Saved Levels
 				StartWith(prefs);
-				Go("startgame", "LevelPortal", "wait 3");
+				Do("startgame", "LevelPortal", "wait 3");
 				Assert.Equal(new[] { "Ramp" }, Lines());
 
 				// the user's own level, listed from the portal, opens in the editor
 				Seed("bob", "Hill");
 				StartWith(null, "bob");
-				Go("startgame", "MyLevels", "edit", "wait 3");
+				Do("startgame", "MyLevels", "edit", "wait 3");
 				Assert.Equal("LevelEditorScene", Application.loadedLevelName);
 				Assert.Equal("Hill", GameController.levelObj.Name);
 				Assert.Equal(3, GameController.levelObj.GroundTiles.Count);
@@ -249,12 +230,12 @@ namespace Tests
 		{
 			Seed("ann", "Ramp");
 			StartWith(null);
-			Go("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Do("startgame", "LevelPortal", "wait 3", "NewestLevels");
 			int port = new Uri(portal.BaseUrl).Port;
 			portal.Dispose();
 			using (new PortalServer(port))
 			{
-				Go("play", "wait 3");
+				Do("play", "wait 3");
 				Assert.True(Shows("Could not load level data. Please try again soon."));
 				Assert.Equal("MainMenu", Application.loadedLevelName);
 			}
@@ -266,19 +247,19 @@ namespace Tests
 			List<string> ids = Seed("ann", "Ramp");
 			Rate("cid", ids[0], 2);
 			StartWith(null);
-			Go("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Do("startgame", "LevelPortal", "wait 3", "NewestLevels");
 			Assert.Equal("Rating", Select.bestRunRegion.ratingHeaderText.text);
-			Go("rate5");
+			Do("rate5");
 			Assert.True(Shows("Choose your username"));
-			Go("type  dan", "click Save");
+			Do("type  dan", "click Save");
 			Assert.Equal("3.5", Select.SelectedLevelObject.Rating);
 			Assert.Equal(5, Select.SelectedLevelObject.PlayerRating);
 			Assert.Equal("Your Rating", Select.bestRunRegion.ratingHeaderText.text);
 
 			StartWith(null, "ann");
-			Go("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Do("startgame", "LevelPortal", "wait 3", "NewestLevels");
 			Assert.Equal("3.5", Select.SelectedLevelObject.Rating);
-			Go("rate1");
+			Do("rate1");
 			Assert.True(Shows("You can't rate your own levels."));
 			Assert.Equal(-1, Select.SelectedLevelObject.PlayerRating);
 		}
@@ -288,13 +269,13 @@ namespace Tests
 		{
 			Seed("ann", "Ramp");
 			StartWith(null);
-			Go("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Do("startgame", "LevelPortal", "wait 3", "NewestLevels");
 			portal.Dispose();
-			Go("rate3");
+			Do("rate3");
 			Assert.True(Shows("Please make sure you're connected to the Internet."));
-			Go("click OK", "click Cancel", "play", "wait 3");
+			Do("click OK", "click Cancel", "play", "wait 3");
 			Assert.True(Shows("Could not load level data. Please try again soon."));
-			Go("click OK", "TopRatedLevels");
+			Do("click OK", "TopRatedLevels");
 			Assert.True(Shows("Unable to connect to the Level Portal. This feature requires a network connection."));
 
 			StartWith(null, "bob");

@@ -2,8 +2,6 @@
 // Covers Host: the player's side of the engine (internal). The Player and the tests set the project's settings,
 // load scenes, run frames, deliver input and read what the IMGUI shows through it.
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -47,20 +45,6 @@ namespace UnityEngine
 
 		// one frame
 		public static void Step() { Engine.Step(); }
-
-		// frames for that many unscaled seconds (at least one); then, while a WWW is downloading, more frames
-		// (about 2 ms apart) for up to 30 s of real time
-		public static void Run(float seconds)
-		{
-			int frames = System.Math.Max(1, (int)System.Math.Round(seconds / FrameStep));
-			for (int i = 0; i < frames; i++) Step();
-			Stopwatch clock = Stopwatch.StartNew();
-			while (WWW.AnyDownloading && clock.Elapsed.TotalSeconds < 30)
-			{
-				Thread.Sleep(2);
-				Step();
-			}
-		}
 
 		// a WWW is downloading or a scene load is pending
 		public static bool Busy { get { return WWW.AnyDownloading || Engine.LoadPending; } }
