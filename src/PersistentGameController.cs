@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Lives across scenes and tells the scripts when the Snuggle (plush) mode is switched.
 public class PersistentGameController : MonoBehaviour
 {
 	public delegate void SnuggleEventHandler();

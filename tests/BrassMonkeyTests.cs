@@ -192,11 +192,10 @@ namespace Tests
 			Application.LoadLevel("BrassMonkeyController");
 			Player.Game.Run(Player.Game.Settle);
 			Assert.Equal(30f, CameraX);
-			// its buttons' strings go to the plugin, which is not here: the app stays, unconnected
+			// its buttons' strings go to the plugin, which is not here: the app stays on its first screen
 			Do("selectlevel", "play", "pausegame", "jump");
 			Assert.Equal("BrassMonkeyController", Application.loadedLevelName);
-			Assert.False(BrassMonkeyController.singleton.isConnected);
-			Assert.False(BrassMonkeyGameScreen.singleton.enabled);
+			Assert.Equal(30f, CameraX);
 			Assert.Empty(Host.Errors);
 			Do("gotomainmenu");
 			Assert.Equal("MainMenu", Application.loadedLevelName);

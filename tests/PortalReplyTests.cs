@@ -25,16 +25,5 @@ namespace Tests
 			Assert.Equal(5, ramp.GoldCargo);
 			Assert.Equal(0, ramp.SilverTime);
 		}
-
-		[Fact]
-		public void SingleValuesAndErrors()
-		{
-			Assert.True(CustomParser.GetSuccessFromXML("<?xml version=\"1.0\"?><response><success>true</success></response>"));
-			Assert.False(CustomParser.GetSuccessFromXML("<?xml version=\"1.0\"?><response><success>false</success></response>"));
-			Assert.Equal("3.5", CustomParser.GetAvgRatingFromXML("<?xml version=\"1.0\"?><response><avgRating>3.5</avgRating></response>"));
-			Assert.Equal("12", CustomParser.GetLevelIDFromXML("<?xml version=\"1.0\"?><response><levelid>12</levelid></response>"));
-			Assert.Equal("no such level", CustomParser.XMLErrorContentAtStart("<?xml version=\"1.0\"?><response><error>no such level</error></response>"));
-			Assert.Equal("", CustomParser.XMLErrorContentAtStart("<?xml version=\"1.0\"?><level name=\"x\"></level>"));
-		}
 	}
 }

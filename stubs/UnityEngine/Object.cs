@@ -110,8 +110,6 @@ namespace UnityEngine
 		internal bool persistent;   // DontDestroyOnLoad
 		int m_layer;
 		string m_tag = "Untagged";
-		internal AnimationClip sampledClip;
-		internal float sampledTime;
 
 		public GameObject(string name) : this(name, false) { }
 
@@ -160,11 +158,7 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
-		public void SampleAnimation(AnimationClip animation, float time)
-		{
-			sampledClip = animation;
-			sampledTime = time;
-		}
+		public void SampleAnimation(AnimationClip animation, float time) { }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 

@@ -2,7 +2,6 @@
 // Covers rendering as data holders that keep what is set (nothing is drawn): Renderer, MeshRenderer, MeshFilter,
 // Mesh, Material, Texture, Texture2D, TextureFormat, Font, TextMesh, GUITexture, ParticleEmitter, Gizmos;
 // and Camera with real orthographic or perspective math between world, viewport and screen.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -165,7 +164,6 @@ namespace UnityEngine
 		Texture m_MainTexture;
 		Vector2 m_MainTextureOffset = Vector2.zero;
 		Vector2 m_MainTextureScale = Vector2.one;
-		Dictionary<string, Vector2> textureScales = new Dictionary<string, Vector2>();
 
 		internal Material() { }
 
@@ -179,12 +177,6 @@ namespace UnityEngine
 		public void SetTextureScale(string propertyName, Vector2 scale)
 		{
 			if (propertyName == "_MainTex") m_MainTextureScale = scale;
-			else
-			{
-				// a new dictionary: a copy of this material must not share the change
-				textureScales = new Dictionary<string, Vector2>(textureScales);
-				textureScales[propertyName] = scale;
-			}
 		}
 	}
 
@@ -207,20 +199,13 @@ namespace UnityEngine
 
 	public sealed class Texture2D : Texture
 	{
-		Color[] pixels;
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			m_Width = width;
 			m_Height = height;
 		}
 
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-			if (pixels == null) pixels = new Color[m_Width * m_Height];
-			pixels[y * m_Width + x] = color;
-		}
+		public void SetPixel(int x, int y, Color color) { }
 
 		public void Apply() { }
 	}

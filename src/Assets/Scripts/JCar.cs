@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The truck's engine sound: its pitch follows the truck's speed, unless SlowAllAudio has taken it over.
 public class JCar : MonoBehaviour {
 
 	public bool carControlsAudioPitch = true;

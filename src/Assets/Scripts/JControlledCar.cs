@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Drives the truck from the player's input: gas/brake push it along its forward through the
-// wheels that touch the ground, tilt turns it about the x axis (the level runs along z).
 public class JControlledCar : MonoBehaviour {
 
 	public Transform[] wheels;
@@ -10,7 +8,7 @@ public class JControlledCar : MonoBehaviour {
 	public float tiltTorque = 0.1f;	// per degree of tilt input
 
 	[HideInInspector]
-	public bool noContact;	// no wheel touches the ground
+	public bool noContact;
 
 	private float accelerationFactor = 1f;
 	private bool[] onGround;
@@ -20,7 +18,6 @@ public class JControlledCar : MonoBehaviour {
 		onGround = new bool[wheels.Length];
 	}
 
-	// on: the acceleration is multiplied by factor (the rocket boost); off: back to normal
 	public void ChangeCarAccelerationByFactor(float factor, bool on)
 	{
 		accelerationFactor = on ? factor : 1f;
@@ -43,8 +40,8 @@ public class JControlledCar : MonoBehaviour {
 
 		float acceleration = GameInput.CarAcceleration;
 		if (GameInput.singleton != null && GameInput.singleton.inputEnabled && GameController.singleton.gameEventsEnabled) {
-			acceleration += GameInput.singleton.BMAcceleration; // a Brass Monkey phone's gas/brake
-			// the desktop game's keys: right arrow gas, left arrow brake and reverse
+			acceleration += GameInput.singleton.BMAcceleration;
+			// the desktop game's keys
 			if (Input.GetKey(KeyCode.RightArrow)) {
 				acceleration += 1f;
 			}

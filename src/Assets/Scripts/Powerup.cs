@@ -1,8 +1,5 @@
 using UnityEngine;
 
-// The truck's powerup: a net over the cargo that holds the immigrants in, with a rocket boost
-// (or the net alone). Accrued by driving through a rocket sign; fired by GameInput (shake, double tap,
-// the phone's button), ended by the Rocket, which clears powerupAccrued and calls DisablePowerupFinished.
 public class Powerup : MonoBehaviour {
 
 	public bool powerupAccrued;

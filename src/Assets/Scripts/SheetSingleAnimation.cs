@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Plays a sprite sheet once over the material's texture (frames left to right, top to bottom),
-// while isEnabled; it then holds the last frame.
 public class SheetSingleAnimation : MonoBehaviour {
 
 	public int columns = 1;

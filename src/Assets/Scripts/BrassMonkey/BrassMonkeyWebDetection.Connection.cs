@@ -2,10 +2,9 @@ using UnityEngine;
 using BrassMonkey.Devices;
 using BrassMonkey.IO;
 
-// The connection part of BrassMonkeyWebDetection: starting it again, and a phone going away.
 public partial class BrassMonkeyWebDetection
 {
-	// Invoke'd by Reconnect: a new connection, as Start makes it, with the game's device on it.
+	// Invoke'd by Reconnect
 	void startupConnection()
 	{
 		connection = SmartConnection.GetInstance();
@@ -28,7 +27,7 @@ public partial class BrassMonkeyWebDetection
 		resetDevice();
 	}
 	
-	// Invoke'd after the controlling phone is released: the game can take a phone again, unless one took over meanwhile.
+	// Invoke'd after the controlling phone is released; a phone that took over meanwhile keeps control
 	void resetDevice()
 	{
 		if(iphone == null)

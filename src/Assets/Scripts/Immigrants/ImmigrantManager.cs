@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// Keeps every immigrant of the level and the ones caught in the truck's cargo.
-// An immigrant is caught when it enters the cargo (CargoTrigger) and counts until it dies.
 public class ImmigrantManager : MonoBehaviour
 {
     public delegate void ImmigrantCaughtHandler(Immigrant immigrant, bool alreadyCaught);
@@ -13,7 +11,7 @@ public class ImmigrantManager : MonoBehaviour
 
     public AudioClip[] screamClips;
     public AudioClip[] babyScreamClips;
-    public AnimalSounds animalSounds; // the screams of Snuggle Truck's plush animals
+    public AnimalSounds animalSounds;
 
     [HideInInspector]
     public float lastCollisionAudioTime;

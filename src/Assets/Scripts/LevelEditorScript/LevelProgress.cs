@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// How far the truck is along the level: 0 where it starts, 1 at the end flag.
-// The level runs along z.
 public class LevelProgress : MonoBehaviour {
 
 	[HideInInspector]
@@ -22,7 +20,6 @@ public class LevelProgress : MonoBehaviour {
 		GenerateProgressBar();
 	}
 
-	// Takes the ends of the level: the truck where it stands now and the end flag tile
 	public void GenerateProgressBar()
 	{
 		startZ = GameController.singleton.carRb.transform.position.z;

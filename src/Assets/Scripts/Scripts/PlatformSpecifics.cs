@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Holds a material per platform for this object's renderer.
 public class PlatformSpecifics : MonoBehaviour
 {
 	[System.Serializable]

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Puts the scenery of the level's type (desert, underground, forest) in the scene.
 public class LevelThemeManager : MonoBehaviour {
 
 	public GameObject desertThemePrefab;

@@ -1,14 +1,12 @@
 using UnityEngine;
 
-// The time of a run, in game time (a pause or a slow motion slows it too).
 public class LevelTimer : MonoBehaviour {
 
 	private float startTime;
 	private float stoppedTime;
 	private bool running;
 
-	// In hundredths of a second, as LevelScore compares it with the medal times (seconds * 100)
-	// and the level select shows it (bestTime / 100 seconds).
+	// in hundredths of a second, as LevelScore and the level select read it
 	public int CurrentTimeInMilliseconds
 	{
 		get
@@ -18,7 +16,6 @@ public class LevelTimer : MonoBehaviour {
 		}
 	}
 
-	// reset: start from zero, else go on from the time it was stopped at
 	public void StartTimer(bool reset)
 	{
 		if (reset)

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Sets Time.timeScale and keeps the physics step in proportion to it.
 public static class TimeScaler
 {
 	// the fixed step at normal speed

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Puts the Snuggle (plush) materials on this object's renderer while Snuggle mode is on,
-// and gives back the materials it replaced when it is turned off.
 public class SnuggleChanges : MonoBehaviour
 {
 	[System.Serializable]

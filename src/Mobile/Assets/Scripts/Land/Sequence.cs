@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Hands out 0..count-1 in a shuffled order without repeats; shuffles again once all are used.
 public class Sequence
 {
     private int[] order;
