@@ -191,7 +191,7 @@ namespace Tests
 			Application.LoadLevel("GameLevel");
 			Do("wait 1");
 			// the rocket sign spins at its speed
-			Transform sign = GameObject.Find("rocket(Clone)").transform;
+			Transform sign = GameObject.Find("rocket(Clone)/sign").transform;
 			float angle = sign.eulerAngles.y;
 			Player.Game.Run(1f);
 			Assert.InRange(Mathf.DeltaAngle(angle, sign.eulerAngles.y), 89f, 91f);
@@ -204,7 +204,7 @@ namespace Tests
 			Assert.False(powerup.cargoNet.renderer.enabled);
 			Assert.Equal(new[] { 15f, 15f }, Drive);
 			Do("send OnTriggerEnter /Car /Level/rocket(Clone)", "send OnTriggerEnter /Level/rocket(Clone) /Car");
-			Assert.Null(GameObject.Find("rocket(Clone)"));
+			Assert.Null(GameObject.Find("rocket(Clone)/sign"));
 			GameInput.singleton.Activate();
 			Do("wait 1");
 			Assert.True(powerup.cargoNet.renderer.enabled);

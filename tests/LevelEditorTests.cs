@@ -182,12 +182,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void InTheCaveATapSelectsTheCrateAndOnTheCeilingTheCeiling()
+		{
+			Launch();
+			Edit("Underground");
+			Do("ObstacleTab", Mouse(new Vector3(0f, 5f, 50f)), "item0", "tap");
+			// a tap on the crate in the cave selects the crate, not the ceiling over it
+			Do(Mouse(Level.obstacles.Single().transform.position), "tap", "key Delete");
+			Assert.Empty(Level.obstacles);
+			Assert.Equal(3, Saved.CeilingTiles.Count);
+			// a tap on the ceiling selects its tile
+			Do(Mouse(new Vector3(0f, 20f, 50f)), "tap", "key Delete");
+			Assert.Equal(2, Saved.CeilingTiles.Count);
+			Assert.Empty(Host.Errors);
+		}
+
+		[Fact]
 		public void TestPlayAndBackToEditingPutsThingsBack()
 		{
 			Launch();
 			Edit("Desert");
+			// a rocket sign and an elevator
+			Do("SpecialTab", "ListArrowLeft", Mouse(new Vector3(0f, 1f, 10f)), "item0", "tap", Mouse(new Vector3(0f, 1f, 20f)), "item1", "tap");
 			Transform car = GameObject.Find("/Car").transform, rider = GameObject.Find("/allImmigrants/Immigrant0").transform;
-			Vector3 carAt = car.position, riderAt = rider.position;
+			Transform platform = GameObject.Find("/Level/elevator(Clone)/platform").transform;
+			Vector3 carAt = car.position, riderAt = rider.position, platformAt = platform.position;
 			Do("PlayLevel");
 			Assert.False(LevelEditor.singleton.enabled);
 			Assert.True(GameController.singleton.gameEventsEnabled);
@@ -196,7 +215,9 @@ namespace Tests
 			// the truck drives on, a passenger is thrown about (as physics would move them); the riders live on
 			car.position += new Vector3(0f, 2f, 30f);
 			rider.position += new Vector3(0f, 1f, 3f);
-			Do("wait 1");
+			// it raises the elevator and takes the rocket sign
+			Do("send OnTriggerEnter /Level/elevator(Clone) /Car", "send OnTriggerEnter /Level/rocket(Clone) /Car", "wait 1");
+			Assert.True(platform.position.y > platformAt.y + 1f);
 			Assert.All(ImmigrantManager.Singleton.AllImmigrants, i => Assert.True(i.alive));
 
 			// the editor's buttons are away in test play; the game's pause button brings the editing back
@@ -206,6 +227,8 @@ namespace Tests
 			Assert.True(LevelEditor.singleton.enabled);
 			Assert.Equal(carAt, car.position);
 			Assert.Equal(riderAt, rider.position);
+			Assert.Equal(platformAt, platform.position);
+			Assert.NotNull(GameObject.Find("/Level/rocket(Clone)"));
 			Assert.True(car.rigidbody.isKinematic);
 			Assert.Null(GameObject.Find("GroundBoxColliders"));
 

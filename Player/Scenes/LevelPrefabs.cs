@@ -96,6 +96,7 @@ namespace Player
 			return tile;
 		}
 
+		// a ground piece turned upside down about the level's axis: the level editor pushes its (local) bottom up into the rock
 		static GameObject Ceiling(string name)
 		{
 			GameObject tile = Scene.Prefab(name, null, typeof(GroundTile));
@@ -104,7 +105,8 @@ namespace Player
 			GameObject front = Scene.Child(tile, "front", typeof(MeshFilter), typeof(MeshRenderer));
 			front.tag = "front";
 			front.GetComponent<MeshFilter>().mesh = Strip(new[] { 0f, TileLength }, new[] { 0f, 0f },
-				(z, y) => new[] { new Vector3(0f, y, z), new Vector3(0f, y + 10f, z) });
+				(z, y) => new[] { new Vector3(0f, y, z), new Vector3(0f, y - 10f, z) });
+			tile.transform.rotation = Quaternion.Euler(0f, 0f, 180f);
 			return tile;
 		}
 
@@ -143,7 +145,7 @@ namespace Player
 			return root;
 		}
 
-		// the rocket sign: it spins until the truck drives through it
+		// the rocket sign: it spins until the truck drives through it and takes the sign, the piece staying in the level
 		static GameObject Rocket()
 		{
 			GameObject rocket = Piece("rocket", "special", typeof(BoxCollider), typeof(RotateMe), typeof(DeleteItemOnTriggerEnter));
@@ -151,7 +153,7 @@ namespace Player
 			RotateMe spin = rocket.GetComponent<RotateMe>();
 			spin.y = true;
 			spin.speed = 90f;
-			rocket.GetComponent<DeleteItemOnTriggerEnter>().itemToDelete = rocket;
+			rocket.GetComponent<DeleteItemOnTriggerEnter>().itemToDelete = Scene.Child(rocket, "sign", typeof(MeshRenderer));
 			return rocket;
 		}
 
@@ -160,7 +162,7 @@ namespace Player
 		{
 			GameObject root = Piece(name, "special", typeof(BoxCollider), type);
 			root.GetComponent<BoxCollider>().isTrigger = true;
-			Transform platform = Body(root, "platform", Layers.groundLayer, typeof(BoxCollider)).transform;
+			Transform platform = Body(root, "platform", Layers.groundLayer, typeof(Rigidbody), typeof(BoxCollider), typeof(RigidbodyNonKinematicInEditor)).transform;
 			if (type == typeof(global::Elevator))
 			{
 				global::Elevator elevator = root.GetComponent<global::Elevator>();
