@@ -63,6 +63,7 @@ namespace Player
 			Stopwatch clock = Stopwatch.StartNew();
 			while (Application.loadedLevelName == "Loader" && clock.Elapsed.TotalSeconds < 10) Frame();
 			Run(Settle);
+			PrintTexts();
 		}
 
 		// One typed input; false when the player quits.
@@ -78,6 +79,7 @@ namespace Player
 					float seconds;
 					if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) Say("wait takes seconds");
 					else Run(seconds);
+					PrintTexts();
 					return !Host.QuitRequested;
 				case "click":
 					Host.ClickMatched = false;
@@ -153,7 +155,47 @@ namespace Player
 					break;
 			}
 			Run(Settle);
+			PrintTexts();
 			return !Host.QuitRequested;
+		}
+
+		// The 3D texts shown (on active objects, their renderers enabled, in an enabled camera's view) that appeared,
+		// changed or went since the last input.
+		static Dictionary<TextMesh, string> texts = new Dictionary<TextMesh, string>();
+
+		static void PrintTexts()
+		{
+			if (!printing) return;
+			Dictionary<TextMesh, string> now = new Dictionary<TextMesh, string>();
+			List<string> lines = new List<string>();
+			foreach (TextMesh mesh in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)))
+			{
+				if (mesh.text.Length == 0 || !Shown(mesh)) continue;
+				now[mesh] = mesh.text;
+				string before;
+				if (!texts.TryGetValue(mesh, out before) || before != mesh.text) lines.Add(mesh.name + ": " + mesh.text);
+			}
+			foreach (KeyValuePair<TextMesh, string> gone in texts)
+			{
+				if (!now.ContainsKey(gone.Key)) lines.Add(gone.Key.name + " went");
+			}
+			texts = now;
+			if (lines.Count == 0) return;
+			Console.WriteLine("+-- 3D text");
+			foreach (string line in lines) Console.WriteLine("| " + line.Replace("\n", "\n|   "));
+			Console.WriteLine("+--");
+		}
+
+		static bool Shown(TextMesh mesh)
+		{
+			if (mesh.renderer == null || !mesh.renderer.enabled) return false;
+			for (Transform t = mesh.transform; t != null; t = t.parent) if (!t.gameObject.active) return false;
+			foreach (Camera cam in UnityEngine.Object.FindObjectsOfType(typeof(Camera)))
+			{
+				Vector3 at = cam.WorldToViewportPoint(mesh.transform.position);
+				if (cam.enabled && (cam.cullingMask & (1 << mesh.gameObject.layer)) != 0 && (at.z >= 0f || cam.orthographic) && at.x >= 0f && at.x <= 1f && at.y >= 0f && at.y <= 1f) return true;
+			}
+			return false;
 		}
 
 		// Frames for that long; then more frames (up to 30 s) until no download or scene load has been under way for a

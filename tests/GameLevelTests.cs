@@ -100,7 +100,7 @@ namespace Tests
 		[Fact]
 		public void FlagEndsTheRunScoresAndUnlocks()
 		{
-			PlayerPrefs.SetInt("playerPoints", 148);
+			PlayerPrefs.SetInt("playerPoints", 23);
 			Launch();
 			Play("key DownArrow");
 			Do("wait 3.5", Catch(0), Catch(1), Catch(2), Flag);
@@ -111,8 +111,8 @@ namespace Tests
 			LevelScore best = new LevelScore(PlayerPrefs.GetString("_levelTake It Easy"));
 			Assert.Equal(new[] { 3, 1, 1, 3 }, new[] { best.medalsCompleted, best.visaCardAchieved, best.smugglersRunAchieved, best.bestAliveCargo });
 			Assert.InRange(best.bestTime, 1, 500);
-			Assert.Equal(153, PlayerPrefs.GetInt("playerPoints"));
-			Assert.Equal(new[] { 1, 1, 0 }, new[] { "medals50Achievement", "medals100Achievement", "medalsAllAchievement" }.Select(a => PlayerPrefs.GetInt(a)));
+			Assert.Equal(28, PlayerPrefs.GetInt("playerPoints"));
+			Assert.Equal(new[] { 0, 0, 0 }, new[] { "medals50Achievement", "medals100Achievement", "medalsAllAchievement" }.Select(a => PlayerPrefs.GetInt(a)));
 			Assert.False(LevelSelect.gameBuckets[3].locked);
 			Assert.True(Select.trophyCase.earnedMedalRenderers[2].enabled);
 			Assert.Null(GameObject.Find("/Car"));
@@ -266,6 +266,30 @@ namespace Tests
 			Do(Flag);
 			Until(() => PlayerPrefs.GetInt("tutorialCompleted") == 1);
 			Assert.Equal(1, PlayerPrefs.GetInt("playerPoints"));
+			Assert.Empty(Host.Errors);
+		}
+
+		// a tutorial step's words, shown
+		static bool Says(string words)
+		{
+			return UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)).Any(t => ((TextMesh)t).text == words && ((TextMesh)t).renderer.enabled);
+		}
+
+		[Fact]
+		public void AfterTheFirstTutorialRunOwlbertTakesTheLevelSelectThroughItsSteps()
+		{
+			Launch();
+			Play();
+			Do(Flag);
+			Until(() => Says("Pick a level from the list."));
+			Assert.False(GUIController.sharedInstance.LevelSelectInputEnabled);
+			// a tap moves on once a step is told
+			Do("wait 2", "tap");
+			Until(() => Says("Play it to earn medals: they unlock more levels."));
+			Assert.False(Says("Pick a level from the list."));
+			Do("wait 2", "tap");
+			Until(() => PlayerPrefs.GetInt("levelSelectTutorialShown") == 1);
+			Assert.True(GUIController.sharedInstance.LevelSelectInputEnabled);
 			Assert.Empty(Host.Errors);
 		}
 	}

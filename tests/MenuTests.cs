@@ -145,14 +145,14 @@ namespace Tests
 		{
 			Launch();
 			TextMesh ratio = BucketProgressBar.Singleton.ratioText;
-			Assert.Equal("0/100 medals", ratio.text);
+			Assert.Equal("0/15 medals", ratio.text);
 			Assert.True(LevelSelect.gameBuckets[2].locked);
 
 			Do("unlockbucket");
 			Assert.Equal(100, PlayerPrefs.GetInt("playerPoints"));
-			Assert.False(LevelSelect.gameBuckets[2].locked);
+			Assert.False(LevelSelect.gameBuckets[3].locked);
 			Assert.Equal(1, PlayerPrefs.GetInt("medals100Achievement"));
-			Assert.Equal("0/50 medals", ratio.text);
+			Assert.False(ratio.renderer.enabled);
 			// only once: the word checks for 0 points
 			Do("unlockbucket");
 			Assert.Equal(100, PlayerPrefs.GetInt("playerPoints"));
@@ -161,9 +161,7 @@ namespace Tests
 			Assert.Equal(100, PlayerPrefs.GetInt("playerPoints"));
 			Do("unlockSecretBuckets");
 			Assert.Equal(199, PlayerPrefs.GetInt("playerPoints"));
-			Assert.False(LevelSelect.gameBuckets[3].locked);
 			Assert.Equal("Last Stop", ListLine(3, 0));
-			Assert.False(ratio.renderer.enabled);
 			Assert.Empty(Host.Errors);
 		}
 

@@ -76,6 +76,7 @@ namespace Tests
 		{
 			Host.Reset();
 			Player.Game.Setup(prefsFile, portal.BaseUrl, false);
+			PlayerPrefs.SetInt("levelPortalTutorialShown", 1);
 			if (user.Length > 0) SignIn(user[0]);
 			Launch();
 		}
@@ -163,9 +164,10 @@ namespace Tests
 		{
 			Seed("ann", "Ramp");
 			StartWith(null);
-			Do("startgame", "LevelPortal", "wait 3");
+			Do("startgame", "LevelPortal");
 			Assert.True(Select.IsSavedBuckets);
 			Assert.True(Select.emptySavedLevelsParent.active);
+			Assert.False(Select.designerHeaderText.gameObject.active);
 			Do("NewestLevels");
 			Assert.Equal(new[] { "Ramp" }, Lines());
 			Do("TopRatedLevels");
@@ -175,7 +177,11 @@ namespace Tests
 			Assert.True(Shows("Level name or Author name"));
 			Do("type searchField zzz", "click Search");
 			Assert.Empty(Lines());
+			// its words show; the last level's designer and medal requirements go
 			Assert.True(Select.noResultsFoundTextRenderer.enabled);
+			Assert.NotEmpty(Select.noResultsFoundTextRenderer.GetComponent<TextMesh>().text);
+			Assert.False(Select.designerText.gameObject.active);
+			Assert.False(Select.nextMedalRegion.cargoRequirementText.renderer.enabled);
 			Assert.Empty(Host.Errors);
 		}
 
@@ -187,7 +193,7 @@ namespace Tests
 			{
 				Seed("ann", "Ramp");
 				StartWith(prefs);
-				Do("startgame", "LevelPortal", "wait 3", "NewestLevels", "play", "wait 3");
+				Do("startgame", "LevelPortal", "NewestLevels", "play", "wait 3");
 				Assert.Equal("GameLevel", Application.loadedLevelName);
 				Assert.Equal("Ramp", GameController.levelObj.Name);
 				Assert.Equal(LevelObject.LevelTypes.desert, GameController.levelObj.LevelType);
@@ -197,7 +203,7 @@ namespace Tests
 
 				// played before: kept in Saved Levels
 				StartWith(prefs);
-				Do("startgame", "LevelPortal", "wait 3");
+				Do("startgame", "LevelPortal");
 				Assert.Equal(new[] { "Ramp" }, Lines());
 
 				// the user's own level, listed from the portal, opens in the editor
@@ -219,7 +225,7 @@ namespace Tests
 		{
 			Seed("ann", "Ramp");
 			StartWith(null);
-			Do("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Do("startgame", "LevelPortal", "NewestLevels");
 			int port = new Uri(portal.BaseUrl).Port;
 			portal.Dispose();
 			using (new PortalServer(port))
@@ -236,7 +242,7 @@ namespace Tests
 			List<string> ids = Seed("ann", "Ramp");
 			Rate("cid", ids[0], 2);
 			StartWith(null);
-			Do("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Do("startgame", "LevelPortal", "NewestLevels");
 			Assert.Equal("Rating", Select.bestRunRegion.ratingHeaderText.text);
 			Do("rate5");
 			Assert.True(Shows("Choose your username"));
@@ -246,7 +252,7 @@ namespace Tests
 			Assert.Equal("Your Rating", Select.bestRunRegion.ratingHeaderText.text);
 
 			StartWith(null, "ann");
-			Do("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Do("startgame", "LevelPortal", "NewestLevels");
 			Assert.Equal("3.5", Select.SelectedLevelObject.Rating);
 			Do("rate1");
 			Assert.True(Shows("You can't rate your own levels."));
@@ -258,7 +264,7 @@ namespace Tests
 		{
 			Seed("ann", "Ramp");
 			StartWith(null);
-			Do("startgame", "LevelPortal", "wait 3", "NewestLevels");
+			Do("startgame", "LevelPortal", "NewestLevels");
 			portal.Dispose();
 			Do("rate3");
 			Assert.True(Shows("Please make sure you're connected to the Internet."));

@@ -23,6 +23,15 @@ namespace Player
 			select.bucketProgressBar = ProgressBar(root);
 			LevelList(root);
 
+			// the designer's texts switch with their parent; the empty lists' texts
+			select.designerParent = Scene.Child(root, "designerParent");
+			select.designerHeaderText = Text(select.designerParent, "designerHeaderText", "");
+			select.designerText = Text(select.designerParent, "designerText", "");
+			select.emptySavedLevelsParent = Scene.Child(root, "emptySavedLevelsParent");
+			Text(select.emptySavedLevelsParent, "emptySavedLevelsText", "No saved levels yet: play a portal level to keep it here.");
+			select.noResultsFoundTextRenderer = Text(root, "noResultsFoundText", "No levels found.").renderer;
+			select.noResultsFoundTextRenderer.enabled = false;
+
 			select.gameLevelsTab = Scene.Child(root, "GameLevelsTab", typeof(LevelsTab)).GetComponent<LevelsTab>();
 			select.myLevelsTab = Scene.Child(root, "MyLevelsTab", typeof(LevelsTab)).GetComponent<LevelsTab>();
 			select.communityLevelsTab = Scene.Child(root, "CommunityLevelsTab", typeof(LevelsTab)).GetComponent<LevelsTab>();
@@ -32,8 +41,10 @@ namespace Player
 			select.portalButtonsParent = Scene.Child(root, "PortalButtons");
 			select.portalTabSelectionIndicator = Scene.Child(select.portalButtonsParent, "TabSelectionIndicator",
 				typeof(PortalTabSelectionIndicator)).GetComponent<PortalTabSelectionIndicator>();
-			select.levelPortalTutorialPrefab = TutorialPrefab("LevelPortal_Tutorial", typeof(LevelPortal_Tutorial));
-			select.levelSelectTutorialPrefab = TutorialPrefab("LevelSelect_Tutorial", typeof(LevelSelect_Tutorial));
+			select.levelPortalTutorialPrefab = TutorialPrefab("LevelPortal_Tutorial", typeof(LevelPortal_Tutorial),
+				"Welcome to the Level Portal: levels made by players.", "Newest, top rated, saved and searched levels are here.");
+			select.levelSelectTutorialPrefab = TutorialPrefab("LevelSelect_Tutorial", typeof(LevelSelect_Tutorial),
+				"Pick a level from the list.", "Play it to earn medals: they unlock more levels.");
 
 			select.scrollerMoveCurve = new AnimationCurve();
 			select.scrollerMoveCurve.AddKey(0f, 0f);
@@ -60,6 +71,9 @@ namespace Player
 			region.trophyCase = trophyCase;
 			region.nextMedalRenderer = Scene.Child(go, "nextMedal", typeof(MeshRenderer)).renderer;
 			region.tutorialNextMedalDescriptionRenderer = Scene.Child(go, "tutorialNextMedalDescription", typeof(TextMesh)).renderer;
+			region.nextMedalRegionWords = Scene.Child(go, "nextMedalRegionWords");
+			region.cargoRequirementText = Text(region.nextMedalRegionWords, "cargoRequirementText", "");
+			region.timeRequirementText = Text(region.nextMedalRegionWords, "timeRequirementText", "");
 			return region;
 		}
 
@@ -111,7 +125,7 @@ namespace Player
 
 			GameObject level = Scene.Prefab("LevelItem", null, typeof(BoxCollider), typeof(LevelItem));
 			LevelItem item = level.GetComponent<LevelItem>();
-			item.levelText = Scene.Child(level, "text", typeof(TextMesh)).GetComponent<TextMesh>();
+			item.levelText = Scene.Child(level, "levelText", typeof(TextMesh)).GetComponent<TextMesh>();
 			item.levelTextRenderer = item.levelText.renderer;
 			item.itemCollider = level.GetComponent<Collider>();
 			item.medalRenderer = Scene.Child(level, "medal", typeof(MeshRenderer)).renderer;
@@ -120,7 +134,7 @@ namespace Player
 
 			GameObject bucket = Scene.Prefab("BucketItem", null, typeof(BucketItem));
 			BucketItem bucketItem = bucket.GetComponent<BucketItem>();
-			bucketItem.bucketText = Scene.Child(bucket, "text", typeof(TextMesh)).GetComponent<TextMesh>();
+			bucketItem.bucketText = Scene.Child(bucket, "bucketText", typeof(TextMesh)).GetComponent<TextMesh>();
 			bucketItem.bucketTextRenderer = bucketItem.bucketText.renderer;
 			bucketItem.bucketBgRenderer = Scene.Child(bucket, "background", typeof(MeshRenderer)).renderer;
 			list.bucketItemPrefab = bucket;
@@ -128,13 +142,49 @@ namespace Player
 			list.levelSeparatorPrefab = Scene.Prefab("LevelSeparator", null, typeof(MeshRenderer));
 		}
 
-		// the tutorial's overlay; no steps: it fades in and out, then marks itself shown
-		static GameObject TutorialPrefab(string name, System.Type type)
+		static TextMesh Text(GameObject parent, string name, string text)
+		{
+			TextMesh mesh = Scene.Child(parent, name, typeof(TextMesh)).GetComponent<TextMesh>();
+			mesh.text = text;
+			return mesh;
+		}
+
+		// the tutorial's overlay, Owlbert and the arrow; a step a text, Owlbert popping in for the first; the last step's
+		// arrow points at a highlighted box
+		static GameObject TutorialPrefab(string name, System.Type type, params string[] texts)
 		{
 			GameObject root = Scene.Prefab(name, null, type);
+			LevelSelect_Tutorial tutorial = root.GetComponent<LevelSelect_Tutorial>();
 			GameObject overlay = Scene.Child(root, "overlay", typeof(MeshFilter), typeof(MeshRenderer), typeof(LevelSelect_Overlay));
 			overlay.GetComponent<MeshFilter>().mesh = new Mesh();
-			root.GetComponent<LevelSelect_Tutorial>().overlay = overlay.GetComponent<LevelSelect_Overlay>();
+			tutorial.overlay = overlay.GetComponent<LevelSelect_Overlay>();
+			GameObject owlbert = Scene.Child(root, "owlbert", typeof(MeshRenderer), typeof(Animation));
+			AnimationClip popIn = new AnimationClip("owlbertPopIn", 0.5f);
+			owlbert.animation.clips.Add(popIn);
+			owlbert.renderer.enabled = false;
+			tutorial.owlbertRenderer = owlbert.renderer;
+			tutorial.owlbertAnimation = owlbert.animation;
+			tutorial.arrowRenderer = Scene.Child(root, "arrow", typeof(MeshRenderer)).renderer;
+			tutorial.arrowRenderer.enabled = false;
+
+			tutorial.tutorialSteps = new LevelSelect_TutorialStep[texts.Length];
+			for (int i = 0; i < texts.Length; i++)
+			{
+				LevelSelect_TutorialStepSection section = new LevelSelect_TutorialStepSection();
+				section.textMesh = Text(root, "tutorialText" + (i + 1), texts[i]);
+				section.textMesh.renderer.enabled = false;
+				section.textDelay = 1f;
+				if (i == texts.Length - 1)
+				{
+					section.showArrow = true;
+					section.arrowT = Scene.Child(root, "arrowTarget").transform;
+					section.arrowT.localPosition = new Vector3(2f, -1f, 0f);
+					section.colliderForBounds = Scene.Child(root, "highlight", typeof(BoxCollider)).GetComponent<BoxCollider>();
+				}
+				tutorial.tutorialSteps[i] = new LevelSelect_TutorialStep();
+				tutorial.tutorialSteps[i].owlbertPopIn = popIn;
+				tutorial.tutorialSteps[i].sections = new[] { section };
+			}
 			return root;
 		}
 	}

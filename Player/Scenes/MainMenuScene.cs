@@ -15,6 +15,8 @@ namespace Player
 			Scene.Root("FadePlane", typeof(FadePlane));
 			Scene.Root("Achievement", typeof(Achievement));
 			MainMenu menu = Scene.Root("MainMenu", typeof(AudioSource), typeof(MainMenu)).GetComponent<MainMenu>();
+			menu.audio.clip = new AudioClip("menuMusic", 60f);
+			menu.audio.loop = true;
 
 			// the screens the camera moves between; the level select hangs under /LevelSelectScreen
 			GameObject start = Screen("StartScreen", 0f);

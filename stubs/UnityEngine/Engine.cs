@@ -312,6 +312,16 @@ namespace UnityEngine
 				foreach (object item in list) copy.Add(Remap(item, map));
 				return copy;
 			}
+			// a [Serializable] class of the game's: a copy of its own, as Unity serializes it by value
+			if (type.IsClass && type != typeof(string) && type.Assembly != engineAssembly && Serializable(type))
+			{
+				object copy = Activator.CreateInstance(type, true);
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				{
+					if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && Serializable(f.FieldType)) f.SetValue(copy, Remap(f.GetValue(value), map));
+				}
+				return copy;
+			}
 			return value;
 		}
 
