@@ -63,7 +63,6 @@ namespace Player
 			Stopwatch clock = Stopwatch.StartNew();
 			while (Application.loadedLevelName == "Loader" && clock.Elapsed.TotalSeconds < 10) Frame();
 			Run(Settle);
-			PrintTexts();
 		}
 
 		// One typed input; false when the player quits.
@@ -79,7 +78,6 @@ namespace Player
 					float seconds;
 					if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) Say("wait takes seconds");
 					else Run(seconds);
-					PrintTexts();
 					return !Host.QuitRequested;
 				case "click":
 					Host.ClickMatched = false;
@@ -155,22 +153,22 @@ namespace Player
 					break;
 			}
 			Run(Settle);
-			PrintTexts();
 			return !Host.QuitRequested;
 		}
 
-		// The 3D texts shown (on active objects, their renderers enabled, in an enabled camera's view) that appeared,
-		// changed or went since the last input.
+		// Prints the 3D texts shown (on active objects, their renderers enabled, in an enabled camera's view) that
+		// appeared, changed or went since the last call.
 		static Dictionary<TextMesh, string> texts = new Dictionary<TextMesh, string>();
 
-		static void PrintTexts()
+		public static void PrintTexts()
 		{
-			if (!printing) return;
+			List<Camera> cameras = new List<Camera>();
+			foreach (Camera cam in UnityEngine.Object.FindObjectsOfType(typeof(Camera))) if (cam.enabled) cameras.Add(cam);
 			Dictionary<TextMesh, string> now = new Dictionary<TextMesh, string>();
 			List<string> lines = new List<string>();
 			foreach (TextMesh mesh in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)))
 			{
-				if (mesh.text.Length == 0 || !Shown(mesh)) continue;
+				if (mesh.text.Length == 0 || !Shown(mesh, cameras)) continue;
 				now[mesh] = mesh.text;
 				string before;
 				if (!texts.TryGetValue(mesh, out before) || before != mesh.text) lines.Add(mesh.name + ": " + mesh.text);
@@ -186,14 +184,14 @@ namespace Player
 			Console.WriteLine("+--");
 		}
 
-		static bool Shown(TextMesh mesh)
+		static bool Shown(TextMesh mesh, List<Camera> cameras)
 		{
 			if (mesh.renderer == null || !mesh.renderer.enabled) return false;
 			for (Transform t = mesh.transform; t != null; t = t.parent) if (!t.gameObject.active) return false;
-			foreach (Camera cam in UnityEngine.Object.FindObjectsOfType(typeof(Camera)))
+			foreach (Camera cam in cameras)
 			{
 				Vector3 at = cam.WorldToViewportPoint(mesh.transform.position);
-				if (cam.enabled && (cam.cullingMask & (1 << mesh.gameObject.layer)) != 0 && (at.z >= 0f || cam.orthographic) && at.x >= 0f && at.x <= 1f && at.y >= 0f && at.y <= 1f) return true;
+				if ((cam.cullingMask & (1 << mesh.gameObject.layer)) != 0 && (at.z >= 0f || cam.orthographic) && at.x >= 0f && at.x <= 1f && at.y >= 0f && at.y <= 1f) return true;
 			}
 			return false;
 		}

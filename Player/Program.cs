@@ -20,12 +20,14 @@ namespace Player
 			}
 			Game.Setup(prefs, portal, true);
 			Game.Start(scene);
+			Game.PrintTexts();
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{
 				if (line.Trim().Length == 0) continue;
 				Console.WriteLine("> " + line.Trim());
 				if (!Game.Do(line.Trim())) break;
+				Game.PrintTexts();
 			}
 			return 0;
 		}
