@@ -101,7 +101,8 @@ namespace Player
 				case "mouse":
 					string[] xy = arg.Split(' ');
 					float x, y;
-					if (xy.Length == 2 && float.TryParse(xy[0], out x) && float.TryParse(xy[1], out y)) Host.MousePosition = new Vector3(x, y, 0f);
+					if (xy.Length == 2 && float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+						&& float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y)) Host.MousePosition = new Vector3(x, y, 0f);
 					else Say("mouse <x> <y>: screen pixels from the bottom left");
 					break;
 				case "press":
@@ -116,7 +117,7 @@ namespace Player
 					break;
 				case "scroll":
 					float delta;
-					if (float.TryParse(arg, out delta)) Host.Scroll(new Vector2(0f, delta));
+					if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out delta)) Host.Scroll(new Vector2(0f, delta));
 					else Say("scroll <amount>");
 					break;
 				case "send":

@@ -199,7 +199,7 @@ public class LevelObject {
 				if(medals != null){
 					bool medalDataIsDifferent = false;
 					if(value != null){
-						for(int i=0; i < medals.Count; i++){
+						for(int i=0; i < medals.Count && i < value.Count; i++){
 							if(value[i].Cargo != medals[i].Cargo || value[i].Time != medals[i].Time){
 								medalDataIsDifferent = true;
 							}

@@ -90,9 +90,9 @@ public class MainMenu : MenuController {
 				scrollSpeed = 1.2f;
 			}
 		}
-		if(Input.GetMouseButton(0)){
+		if(Input.touches.Length == 0 && Input.GetMouseButton(0)){
 			scrollSpeed = 6;
-		} else {
+		} else if(Input.touches.Length == 0) {
 			scrollSpeed = 1.2f;
 		}
 	}

@@ -65,6 +65,14 @@ namespace Tests
 			Assert.Equal(new[] { -15f, -15f }, Drive);
 			// the immigrants ride along, none stuck
 			Assert.Equal(6, ImmigrantManager.Singleton.AllImmigrants.Count(i => i.alive));
+			// the mouse cursor shows while the mouse moves, and goes once it has been still for 1.5 s
+			for (int x = 100; x <= 400; x += 100)
+			{
+				Do("mouse " + x + " 100", "wait 1");
+				Assert.True(Screen.showCursor);
+			}
+			Do("wait 1");
+			Assert.False(Screen.showCursor);
 			Assert.Empty(Host.Errors);
 		}
 
@@ -283,6 +291,9 @@ namespace Tests
 			Do(Flag);
 			Until(() => Says("Pick a level from the list."));
 			Assert.False(GUIController.sharedInstance.LevelSelectInputEnabled);
+			// the last step has no pop-in of its own (a step may have none)
+			LevelSelect_Tutorial tutorial = (LevelSelect_Tutorial)UnityEngine.Object.FindObjectOfType(typeof(LevelSelect_Tutorial));
+			tutorial.tutorialSteps[tutorial.tutorialSteps.Length - 1].owlbertPopIn = null;
 			// a tap moves on once a step is told
 			Do("wait 2", "tap");
 			Until(() => Says("Play it to earn medals: they unlock more levels."));

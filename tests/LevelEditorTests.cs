@@ -201,12 +201,15 @@ namespace Tests
 		public void TestPlayAndBackToEditingPutsThingsBack()
 		{
 			Launch();
-			Edit("Desert");
-			// a rocket sign and an elevator
-			Do("SpecialTab", "ListArrowLeft", Mouse(new Vector3(0f, 1f, 10f)), "item0", "tap", Mouse(new Vector3(0f, 1f, 20f)), "item1", "tap");
+			Edit("Forest");
+			// a rocket sign, an elevator and a squirrel
+			Do("SpecialTab", "ListArrowLeft", Mouse(new Vector3(0f, 1f, 10f)), "item0", "tap", Mouse(new Vector3(0f, 1f, 20f)), "item1", "tap",
+				"ListArrowRight", Mouse(new Vector3(0f, 3f, 30f)), "item3", "tap");
 			Transform car = GameObject.Find("/Car").transform, rider = GameObject.Find("/allImmigrants/Immigrant0").transform;
 			Transform platform = GameObject.Find("/Level/elevator(Clone)/platform").transform;
-			Vector3 carAt = car.position, riderAt = rider.position, platformAt = platform.position;
+			Transform squirrel = GameObject.Find("/Level/squirrel(Clone)/squirrel").transform;
+			TruckCamera follow = Camera.main.GetComponent<TruckCamera>();
+			Vector3 carAt = car.position, riderAt = rider.position, platformAt = platform.position, squirrelAt = squirrel.position, offset = follow.offset;
 			Do("PlayLevel");
 			Assert.False(LevelEditor.singleton.enabled);
 			Assert.True(GameController.singleton.gameEventsEnabled);
@@ -218,6 +221,14 @@ namespace Tests
 			// it raises the elevator and takes the rocket sign
 			Do("send OnTriggerEnter /Level/elevator(Clone) /Car", "send OnTriggerEnter /Level/rocket(Clone) /Car", "wait 1");
 			Assert.True(platform.position.y > platformAt.y + 1f);
+			// the level's baby, thrown up as the truck passed its marker, comes down over the cargo: time slows, the view zooms
+			((Baby)UnityEngine.Object.FindObjectOfType(typeof(Baby))).rigidbody.velocity = new Vector3(0f, -1f, 0f);
+			Do("wait 0.5");
+			Assert.True(Time.timeScale < 1f);
+			Assert.NotEqual(offset, follow.offset);
+			// it sends the squirrel running
+			Do("send OnTriggerEnter /Level/squirrel(Clone) /Car");
+			Assert.NotEqual(squirrelAt, squirrel.position);
 			Assert.All(ImmigrantManager.Singleton.AllImmigrants, i => Assert.True(i.alive));
 
 			// the editor's buttons are away in test play; the game's pause button brings the editing back
@@ -228,6 +239,9 @@ namespace Tests
 			Assert.Equal(carAt, car.position);
 			Assert.Equal(riderAt, rider.position);
 			Assert.Equal(platformAt, platform.position);
+			Assert.Equal(squirrelAt, squirrel.position);
+			Assert.Equal(offset, follow.offset);
+			Assert.Equal(1f, Time.timeScale);
 			Assert.NotNull(GameObject.Find("/Level/rocket(Clone)"));
 			Assert.True(car.rigidbody.isKinematic);
 			Assert.Null(GameObject.Find("GroundBoxColliders"));

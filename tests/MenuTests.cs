@@ -53,6 +53,15 @@ namespace Tests
 			Assert.False(Player.Game.Do("quit"));
 		}
 
+		// the legal immigration countdown: whole years, months and days, then the hours of the day not yet whole
+		[Fact]
+		public void LegalTimerCountsWholeDaysToTheDate()
+		{
+			int years, months, days;
+			new GameObject("timer").AddComponent<LegalTimer>().TimeSpanToDate(new System.DateTime(2026, 12, 11, 15, 0, 0), new System.DateTime(2030, 6, 16), out years, out months, out days);
+			Assert.Equal(new[] { 3, 6, 4 }, new[] { years, months, days });
+		}
+
 		[Fact]
 		public void SiteButtonsWarnOnceWhenFullScreen()
 		{

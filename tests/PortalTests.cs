@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using LevelPortal;
 using UnityEngine;
@@ -251,9 +252,11 @@ namespace Tests
 			Assert.Equal(5, Select.SelectedLevelObject.PlayerRating);
 			Assert.Equal("Your Rating", Select.bestRunRegion.ratingHeaderText.text);
 
+			// the average in stars, on a machine whose locale writes a decimal comma too
 			StartWith(null, "ann");
-			Do("startgame", "LevelPortal", "NewestLevels");
+			using (new CommaDecimals()) Do("startgame", "LevelPortal", "NewestLevels");
 			Assert.Equal("3.5", Select.SelectedLevelObject.Rating);
+			Assert.Equal(4, Select.bestRunRegion.ratingStarTransforms.Count(t => t.renderer.enabled));
 			Do("rate1");
 			Assert.True(Shows("You can't rate your own levels."));
 			Assert.Equal(-1, Select.SelectedLevelObject.PlayerRating);

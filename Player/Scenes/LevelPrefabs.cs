@@ -106,6 +106,9 @@ namespace Player
 			front.tag = "front";
 			front.GetComponent<MeshFilter>().mesh = Strip(new[] { 0f, TileLength }, new[] { 0f, 0f },
 				(z, y) => new[] { new Vector3(0f, y, z), new Vector3(0f, y - 10f, z) });
+			GameObject collision = Scene.Child(tile, "ceiling_colMesh", typeof(MeshCollider));
+			collision.layer = Layers.groundLayer;
+			collision.GetComponent<MeshCollider>().sharedMesh = Strip(new[] { 0f, TileLength }, new[] { 0f, 0f }, (z, y) => new[] { new Vector3(-4f, y, z), new Vector3(4f, y, z) });
 			tile.transform.rotation = Quaternion.Euler(0f, 0f, 180f);
 			return tile;
 		}

@@ -80,7 +80,7 @@ public class LevelSelect_BestRunRegion : MonoBehaviour {
 	public void ShowLevelRating(LevelObject levelObj) {
 		HideRating();
 		if (levelObj.PlayerRating == -1) {
-			int ratingInt = levelObj.Rating == "N/A" ? 0 : Mathf.RoundToInt(float.Parse(levelObj.Rating));
+			int ratingInt = levelObj.Rating == "N/A" ? 0 : Mathf.RoundToInt(float.Parse(levelObj.Rating, System.Globalization.CultureInfo.InvariantCulture));
 			ShowRating(ratingInt, ratingInt == 0 ? "Not yet rated" : "Rating");
 		} else {
 			ShowRating(levelObj.PlayerRating, "Your Rating");

@@ -146,6 +146,7 @@ public class LevelSelect_NextMedalRegion : MonoBehaviour {
 			timeRequirementText.renderer.enabled = false;
 			cargoRequirementText.renderer.enabled = false;
 			infinityRenderer.enabled = false;
+			tutorialNextMedalDescriptionRenderer.enabled = false;
 			nextMedalText.text = string.Empty;
 		} else {
 			//default description text handling
@@ -176,6 +177,7 @@ public class LevelSelect_NextMedalRegion : MonoBehaviour {
 				SetNextMedalRegionWordsVisible(false);
 				timeRequirementText.renderer.enabled = false;
 				cargoRequirementText.renderer.enabled = false;
+				infinityRenderer.enabled = false;
 			}
 		}
 	}

@@ -89,11 +89,11 @@ public class ChangeUVsFromScale : MonoBehaviour {
 		float finY = v1X / v2X;
 		
 		if(onlyAlterZScale) {
-			finY = 1f;
+			finY = v1.y;
 		}
 		
 		if(onlyAlterYScale) {
-			finX = 1f;
+			finX = v1.x;
 		}
 		
 		val = new Vector2(finX, finY);

@@ -4,7 +4,7 @@ public class DestroyIfNotInEditor : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		if(Application.platform != RuntimePlatform.OSXEditor)
+		if(!Application.isEditor)
 		{
 			Destroy(gameObject);	
 		}

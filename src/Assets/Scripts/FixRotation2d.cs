@@ -2,6 +2,6 @@ using UnityEngine;
 
 public class FixRotation2d : MonoBehaviour {
 	void FixedUpdate () {
-		rigidbody.rotation = Quaternion.Euler(new Vector3(rigidbody.rotation.x,0,0));
+		rigidbody.rotation = Quaternion.Euler(new Vector3(rigidbody.rotation.eulerAngles.x,0,0));
 	}
 }

@@ -745,7 +745,7 @@ public class PrimaryController : MonoBehaviour {
     public LevelObject CreateLocalCopyIfRequired(LevelObject levelObj)
     {
         LevelObject modifiedLevel = levelObj;
-        if (levelObj.Status == LevelObject.StatusType.Unsubmitted && !localStorage.DoesLocalLevelExist(levelObj.Id))
+        if (levelObj.Status == LevelObject.StatusType.Submitted && !localStorage.DoesLocalLevelExist(levelObj.Id))
         {
             modifiedLevel = levelObj.Clone();
             modifiedLevel.OverrideStatus(LevelObject.StatusType.SubmittedWithLocalChanges);

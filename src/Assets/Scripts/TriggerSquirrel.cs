@@ -59,13 +59,13 @@ public class TriggerSquirrel : MonoBehaviour {
 		float progress = 0f;
 			
 		while(dist > 0.1f) {
-			dist = Vector3.Distance(t.position, squirrelEndPosition.position);
-			progress += Time.deltaTime * speed;
-			t.position = Vector3.Lerp(startPosition, squirrelEndPosition.position, progress);
-			
 			if(stopSquirrel) {
 				yield break;
 			}
+			
+			dist = Vector3.Distance(t.position, squirrelEndPosition.position);
+			progress += Time.deltaTime * speed;
+			t.position = Vector3.Lerp(startPosition, squirrelEndPosition.position, progress);
 			
 			yield return null;
 		}

@@ -14,7 +14,7 @@ public class AudioQueue : MonoBehaviour
 	void Awake()
 	{
 		singleton = this; 
-		source = audio;
+		if (source == null) source = audio;
 	}
 	
 	public void AddAudio(AudioClip clip)

@@ -152,6 +152,7 @@ public class BoxColliderCreator : MonoBehaviour
 				if( bc.size.z < 0.03f ) {
 					colliderList.Remove( bc );
 					Destroy( bc.gameObject );
+					--i;
 				}
 			}
 			
@@ -182,6 +183,7 @@ public class BoxColliderCreator : MonoBehaviour
 					colliderList.Remove( cy );
 					Destroy( cx.gameObject );
 					Destroy( cy.gameObject );
+					--i;
 				}
 			}
 		}

@@ -26,8 +26,8 @@ public class UploadToServer : MonoBehaviour
 		uploading = true;
 		status = "Uploading...";
 		WWWForm form = new WWWForm();
-		form.AddField ("filename", fileNameToUse, Encoding.ASCII);
-		form.AddField ("text", textToUse, Encoding.ASCII);
+		form.AddField ("filename", fileNameToUse, Encoding.UTF8);
+		form.AddField ("text", textToUse, Encoding.UTF8);
 		WWW upload = new WWW(phpUrl, form);
 		
 		yield return upload;

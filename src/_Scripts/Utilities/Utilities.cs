@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class Utilities
 {
@@ -299,7 +300,7 @@ public class Utilities
 			return Vector3.zero;
 		}
 			
-		return new Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+		return new Vector3(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
 	}
 
 	public static Vector2 ParseVector2(string value)
@@ -312,7 +313,7 @@ public class Utilities
 			return Vector2.zero;
 		}
 			
-		return new Vector2(float.Parse(values[0]), float.Parse(values[1]));
+		return new Vector2(float.Parse(values[0], CultureInfo.InvariantCulture), float.Parse(values[1], CultureInfo.InvariantCulture));
 	}
 	
 	public static float Vector3SqrDistance(Vector3 vec1, Vector3 vec2)
@@ -385,7 +386,7 @@ public class Utilities
 		float dif1 = Mathf.Abs(1.333f - ratio);
 		float dif2 = Mathf.Abs(1.777f - ratio);
 		
-		if (dif2 < dif1)
+		if (dif2 < dif1 && dif2 < Mathf.Abs(1.6f - ratio))
 			return AspectRatios.sixteenByNine;
 		
 		float dif3 = Mathf.Abs(1.6f - ratio);

@@ -154,6 +154,7 @@ public class DrawTool : LevelEditorTool {
 
 		// destroy the temp drawing ground tile
 		GameObject.Destroy(tempGroundGO);
+		GameObject.Destroy(tempGeneratedFrontMesh);
 		tempGroundGO = null;
 		tempGroundT = null;
 		tempFrontMeshFilter = null;

@@ -85,7 +85,7 @@ public class MouseDrawLine : MonoBehaviour {
 				}
 				else {
 					AppendToExtrudedMesh(generatedFrontMesh,t.position,linePoints.Last.Value,Vector3.down,frontMeshHeight,false);
-					AppendToExtrudedMesh(generatedCollisionMesh,t.position,linePoints.Last.Value,Vector3.right,collisionMeshDepth,true);
+					AppendToExtrudedMesh(generatedCollisionMesh,t.position,linePoints.Last.Value,Vector3.right,collisionMeshDepth,false);
 				}
 
 				frontMeshFilter.mesh = generatedFrontMesh;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
@@ -139,7 +140,7 @@ public class LevelLoader
         }
         if(xmlReader.MoveToAttribute("zscale"))
         { 
-          tempScaleZ = float.Parse(xmlReader.Value);
+          tempScaleZ = float.Parse(xmlReader.Value, CultureInfo.InvariantCulture);
         }
         tempTiles.Add(new TileInfo(tempType, tempPos, tempScaleZ));
       }
@@ -171,7 +172,7 @@ public class LevelLoader
         }
         if(xmlReader.MoveToAttribute("zscale"))
         { 
-          tempScaleZ = float.Parse(xmlReader.Value);
+          tempScaleZ = float.Parse(xmlReader.Value, CultureInfo.InvariantCulture);
         }
         tempTiles.Add(new TileInfo(tempType, tempPos, tempScaleZ));
       }

@@ -11,7 +11,7 @@ public class LevelEditorTextUnscaler : MonoBehaviour {
 		temp.z = 1;
 		float scaleFactor = parentScale.y / startScale.y;
 		temp.y = startScale.y / scaleFactor;
-		scaleFactor = parentScale.z / startScale.x;
+		scaleFactor = parentScale.x / startScale.x;
 		temp.x = startScale.x / scaleFactor;
 		transform.localScale = temp;
 	}

@@ -613,7 +613,7 @@ public class LevelListNew : LevelList
             ScrollToLevel(lastUnlockedBucketIndex, j, false, true);
             var levelItem = bucketItems[lastUnlockedBucketIndex].levelItems[j];
             levelItem.Locked = false;
-            levelItem.levelText.text = buckets[lastUnlockedBucketIndex].levelObjects[j].Name;
+            levelItem.levelText.text = Options.SnuggleEnabled ? buckets[lastUnlockedBucketIndex].levelObjects[j].Name : buckets[lastUnlockedBucketIndex].levelObjects[j].Name.Replace("Fuzzy", "Baby");
             var levelItemT = levelItem.transform;
             var worldPos = levelItemT.position - levelItemT.forward * 0.1f;
             var fx = (GameObject) Instantiate(unlockFX, worldPos, levelItemT.rotation);

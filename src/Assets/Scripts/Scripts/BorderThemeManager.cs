@@ -13,6 +13,7 @@ public class BorderThemeManager : MonoBehaviour {
         if (borderMat == null)
         {
             Debug.LogError("no platform specifics found...");
+            return;
         }
         if (lvlTheme == LevelObject.LevelTypes.forest)
         {

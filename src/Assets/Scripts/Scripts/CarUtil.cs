@@ -42,7 +42,7 @@ public class CarUtil : MonoBehaviour
 	
 	void Update ()
 	{
-		UpdateCarRect();
+		if (carRenderer != null) UpdateCarRect();
 	}
     
 	void UpdateCarRect()

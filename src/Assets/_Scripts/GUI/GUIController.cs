@@ -106,6 +106,8 @@ public class GUIController : MonoBehaviour {
 			return;
 		}
 
+		if (Input.GetMouseButtonDown(0)) initialButton = null;
+
         if ( Application.platform == RuntimePlatform.IPhonePlayer )
         {
             if ( Input.GetMouseButtonDown(0) || Input.GetMouseButton(0) || Input.GetMouseButtonUp(0) )

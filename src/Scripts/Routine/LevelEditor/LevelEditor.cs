@@ -1015,7 +1015,7 @@ public class LevelEditor : MonoBehaviour
             level.RefreshLevelObjectCeilingTiles(levelObj);
         else if (selectedTag == "decoration")
             level.RefreshLevelObjectDecorations(levelObj);
-        else if (selectedTag == "obstacle")
+        else if (selectedTag == "obstacle" || selectedTag.Contains("obstacle"))
             level.RefreshLevelObjectObstacles(levelObj);
         else if (selectedTag == "babyMarker")
         {

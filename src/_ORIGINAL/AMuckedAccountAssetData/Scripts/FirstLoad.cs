@@ -12,7 +12,7 @@ public class FirstLoad : MonoBehaviour {
 		}
         if (PlayerPrefs.GetInt("v15firstLoadHappened") == 0)
         {
-            PlayerPrefs.SetInt("firstLoadHappened", 1);
+            PlayerPrefs.SetInt("v15firstLoadHappened", 1);
         }
 	}
 }

@@ -55,11 +55,11 @@ public class Flag : MonoBehaviour {
 		if (GameController.singleton.gameEventsEnabled)
 		{
 			GameController.singleton.EndGame();
-			StartCoroutine(fireworkSpawner.SpawnFireworks(HeightPercent(aCollider.transform.position.y)));
 	        if (Utilities.IsLevelEditor)
 	        {
 	            CalculateFlagBounds();    
 	        }
+			StartCoroutine(fireworkSpawner.SpawnFireworks(HeightPercent(aCollider.transform.position.y)));
 			
 			float hitHeight = aCollider.transform.position.y > flagTop ? flagTop : aCollider.transform.position.y;
 			RaiseFlag(hitHeight);

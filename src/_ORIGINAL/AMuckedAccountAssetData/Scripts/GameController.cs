@@ -245,6 +245,7 @@ public class GameController : MenuController {
             if (mouseMovementDelta > 0.1f)
             {
                 Screen.showCursor = true;
+                timeStationary = 0;
             }
             else
             {

@@ -60,6 +60,7 @@ public class Baby : Immigrant {
     {
         if (editModeEntered)
         {
+            if (isSlowmo) RestoreTimeAndZoom();
             ImmigrantManager.Singleton.ImmigrantDied(this);
             ImmigrantManager.Singleton.RemoveImmigrant(this);
             if (babyCatchAudioSource != null)

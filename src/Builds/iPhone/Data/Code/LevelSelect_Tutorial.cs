@@ -148,7 +148,7 @@ public class LevelSelect_Tutorial : MonoBehaviour {
 			
 			yield return new WaitForSeconds(fadeTextDuration);
 			
-			if(currentStep == null || lastPlayedStep.owlbertPopIn != currentStep.owlbertPopIn) {
+			if(lastPlayedStep.owlbertPopIn != null && (currentStep == null || lastPlayedStep.owlbertPopIn != currentStep.owlbertPopIn)) {
 				AnimationState lastPopState = owlbertAnimation[lastPlayedStep.owlbertPopIn.name];
 				lastPopState.speed = -1f;
 				lastPopState.normalizedTime = 1f;
@@ -167,7 +167,7 @@ public class LevelSelect_Tutorial : MonoBehaviour {
 			LevelSelect.Singleton.FindAndChangeToLevel(Utilities.platform == Platform.WebPlayer ? "Land Of Twilight" : "See Me Rollin'");
 		}
 		
-		if(lastPlayedStep == null || currentStep.owlbertPopIn != null && lastPlayedStep.owlbertPopIn != currentStep.owlbertPopIn) {
+		if(currentStep.owlbertPopIn != null && (lastPlayedStep == null || lastPlayedStep.owlbertPopIn != currentStep.owlbertPopIn)) {
 			AnimationState popState = owlbertAnimation[currentStep.owlbertPopIn.name];
 			popState.speed = 1f;
 			popState.normalizedTime = 0f;
@@ -269,7 +269,7 @@ public class LevelSelect_Tutorial : MonoBehaviour {
 			return;
 		}
 			
-		if(BrassMonkeyWebDetection.iphone != null && BrassMonkeyWebDetection.iphone.touches.Length > 0) {
+		if(BrassMonkeyWebDetection.iphone != null && BrassMonkeyWebDetection.iphone.touches.Length > 0 && tutorialStepIdx != 0) {
 			StartCoroutine(DoTutorialStep());
 			return;
 		}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 
@@ -249,7 +250,7 @@ public class LevelSerializer : MonoBehaviour {
 		
 		// set up a memory stream, make a TextWriter, which allows the XML to be indented
 		MemoryStream ms = new MemoryStream();
-        XmlTextWriter xmlWriter = new XmlTextWriter( ms, Encoding.ASCII );
+        XmlTextWriter xmlWriter = new XmlTextWriter( ms, Encoding.UTF8 );
         xmlWriter.Formatting = Formatting.Indented;
 
 		xmlWriter.WriteStartDocument();
@@ -312,7 +313,7 @@ public class LevelSerializer : MonoBehaviour {
 			{
 				// pos
 				string pos = SerializeVector(info.pos);
-				string zScale = info.zScale.ToString();
+				string zScale = info.zScale.ToString(CultureInfo.InvariantCulture);
 				
 				// xml
 				xmlWriter.WriteStartElement( "tile" );
@@ -334,7 +335,7 @@ public class LevelSerializer : MonoBehaviour {
 			{
 				// pos
 				string pos = SerializeVector(info.pos);
-				string zScale = info.zScale.ToString();
+				string zScale = info.zScale.ToString(CultureInfo.InvariantCulture);
 				
 				// xml
 				xmlWriter.WriteStartElement( "tile" );
@@ -483,11 +484,11 @@ public class LevelSerializer : MonoBehaviour {
 	{
 		System.Text.StringBuilder temp = new System.Text.StringBuilder();
 		
-		temp.Append(pos.x.ToString("F3"));
+		temp.Append(pos.x.ToString("F3", CultureInfo.InvariantCulture));
 		temp.Append( ',' );
-		temp.Append(pos.y.ToString("F3"));
+		temp.Append(pos.y.ToString("F3", CultureInfo.InvariantCulture));
 		temp.Append( ',' );
-		temp.Append(pos.z.ToString("F3"));
+		temp.Append(pos.z.ToString("F3", CultureInfo.InvariantCulture));
 		
 		return temp.ToString();
 	}
@@ -496,9 +497,9 @@ public class LevelSerializer : MonoBehaviour {
 	{
 		System.Text.StringBuilder temp = new System.Text.StringBuilder();
 		
-		temp.Append(pos.x.ToString("F3"));
+		temp.Append(pos.x.ToString("F3", CultureInfo.InvariantCulture));
 		temp.Append( ',' );
-		temp.Append(pos.y.ToString("F3"));
+		temp.Append(pos.y.ToString("F3", CultureInfo.InvariantCulture));
 
 		return temp.ToString();
 	}

@@ -76,6 +76,7 @@ public class LegalTimer : MonoBehaviour
             d2 = d1;
             d1 = temp1;
         }                
+        if (d1.TimeOfDay < d2.TimeOfDay) d1 = d1.AddDays(-1); // the last day is not yet whole
         
         // Only d1 can be greater than d2
                         

@@ -99,7 +99,7 @@ public class IphonesAvailable : MonoBehaviour
 			
 			if(devices.Length == 1)
 			{
-				selectedDevice = 0;
+				selectedDeviceID = devices[0].GetDeviceId();
 			}
 			
 			deviceScrollPos = GUI.BeginScrollView(new Rect(LEFT, TOP-15, 260, 110), deviceScrollPos, new Rect(0,0,240, Mathf.Max(110, (devices.Length * (BUTTON_HEIGHT + GAP)))));

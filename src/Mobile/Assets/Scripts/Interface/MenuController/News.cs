@@ -77,7 +77,9 @@ public class News : MonoBehaviour {
 	private IEnumerator UnloadBanner()
     {
         yield return new WaitForSeconds(0.5f);
+        if (this.bannerPlane.renderer.enabled) Destroy(this.bannerPlane.renderer.material.mainTexture);
         this.bannerPlane.renderer.enabled = false;
+        if (this.www != null) this.www.Dispose();
         this.www = null;
         this.bannerPopped = false;
     }
