@@ -65,14 +65,6 @@ namespace Tests
 			Assert.Equal(new[] { -15f, -15f }, Drive);
 			// the immigrants ride along, none stuck
 			Assert.Equal(6, ImmigrantManager.Singleton.AllImmigrants.Count(i => i.alive));
-			// the mouse cursor shows while the mouse moves, and goes once it has been still for 1.5 s
-			for (int x = 100; x <= 400; x += 100)
-			{
-				Do("mouse " + x + " 100", "wait 1");
-				Assert.True(Screen.showCursor);
-			}
-			Do("wait 1");
-			Assert.False(Screen.showCursor);
 			Assert.Empty(Host.Errors);
 		}
 

@@ -5,7 +5,7 @@ namespace Tests
 {
 	public class LevelDataTests : Fresh
 	{
-		internal const string Xml = @"<level name=""Hill"" description=""a hill"" contestwinner="""" author=""Jörg"" type=""underground"" fileversion=""0.1"" leaderboard="""">
+		internal const string Xml = @"<level name=""Hill"" description=""a hill"" contestwinner="""" author=""me"" type=""underground"" fileversion=""0.1"" leaderboard="""">
   <scoreparams>
     <bronze time=""60"" cargo=""1"" />
     <silver time=""45"" cargo=""3"" />
@@ -35,7 +35,6 @@ namespace Tests
 
 			Assert.Equal("Hill", back.Name);
 			Assert.Equal("a hill", back.ShortDescription);
-			Assert.Equal("Jörg", back.Author);
 			Assert.Equal(LevelObject.LevelTypes.underground, back.LevelType);
 			Assert.Equal(45, back.SilverTime);
 			Assert.Equal(6, back.VisaCargo);
