@@ -76,7 +76,7 @@ namespace Player
 					return false;
 				case "wait":
 					float seconds;
-					if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) Say("wait takes seconds");
+					if (!Number(arg, out seconds)) Say("wait takes seconds");
 					else Run(seconds);
 					return !Host.QuitRequested;
 				case "click":
@@ -101,8 +101,7 @@ namespace Player
 				case "mouse":
 					string[] xy = arg.Split(' ');
 					float x, y;
-					if (xy.Length == 2 && float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
-						&& float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y)) Host.MousePosition = new Vector3(x, y, 0f);
+					if (xy.Length == 2 && Number(xy[0], out x) && Number(xy[1], out y)) Host.MousePosition = new Vector3(x, y, 0f);
 					else Say("mouse <x> <y>: screen pixels from the bottom left");
 					break;
 				case "press":
@@ -117,7 +116,7 @@ namespace Player
 					break;
 				case "scroll":
 					float delta;
-					if (float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out delta)) Host.Scroll(new Vector2(0f, delta));
+					if (Number(arg, out delta)) Host.Scroll(new Vector2(0f, delta));
 					else Say("scroll <amount>");
 					break;
 				case "send":
@@ -251,8 +250,7 @@ namespace Player
 			GameObject target = words.Length > 1 ? GameObject.Find(words[1]) : null;
 			GameObject other = words.Length > 2 ? GameObject.Find(words[2]) : null;
 			float speed = 0f;
-			if (target == null || (words.Length > 2 && other == null) || (words.Length > 3
-				&& !float.TryParse(words[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out speed)))
+			if (target == null || (words.Length > 2 && other == null) || (words.Length > 3 && !Number(words[3], out speed)))
 			{
 				Say("send <message> <object> [<other object> [<speed>]]: no such object here");
 				return;
@@ -307,6 +305,12 @@ namespace Player
 				heard = 0;
 			}
 			else Say("phone <name> | phone say <text> | phone quit");
+		}
+
+		// a typed number, with a decimal point whatever the machine's locale
+		static bool Number(string text, out float value)
+		{
+			return float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
 		}
 
 		static void Say(string text)

@@ -50,10 +50,16 @@ namespace Player
 			front.tag = "front";
 			front.GetComponent<MeshFilter>().mesh = Strip(zs, ys, (z, y) => new[] { new Vector3(0f, y, z), new Vector3(0f, y - 10f, z) });
 
-			GameObject collision = Scene.Child(tile, "ground_colMesh", typeof(MeshCollider));
+			CollisionMesh(tile, "ground_colMesh", zs, ys);
+			return tile;
+		}
+
+		// the tile's surface as a band across the level, on layer Ground
+		static void CollisionMesh(GameObject tile, string name, float[] zs, float[] ys)
+		{
+			GameObject collision = Scene.Child(tile, name, typeof(MeshCollider));
 			collision.layer = Layers.groundLayer;
 			collision.GetComponent<MeshCollider>().sharedMesh = Strip(zs, ys, (z, y) => new[] { new Vector3(-4f, y, z), new Vector3(4f, y, z) });
-			return tile;
 		}
 
 		// pairs of vertices along z, joined into a band of triangles
@@ -106,9 +112,7 @@ namespace Player
 			front.tag = "front";
 			front.GetComponent<MeshFilter>().mesh = Strip(new[] { 0f, TileLength }, new[] { 0f, 0f },
 				(z, y) => new[] { new Vector3(0f, y, z), new Vector3(0f, y - 10f, z) });
-			GameObject collision = Scene.Child(tile, "ceiling_colMesh", typeof(MeshCollider));
-			collision.layer = Layers.groundLayer;
-			collision.GetComponent<MeshCollider>().sharedMesh = Strip(new[] { 0f, TileLength }, new[] { 0f, 0f }, (z, y) => new[] { new Vector3(-4f, y, z), new Vector3(4f, y, z) });
+			CollisionMesh(tile, "ceiling_colMesh", new[] { 0f, TileLength }, new[] { 0f, 0f });
 			tile.transform.rotation = Quaternion.Euler(0f, 0f, 180f);
 			return tile;
 		}
