@@ -416,8 +416,10 @@ public class LevelObject {
 	}
 	
 	public void SetDataFromServerOrLocal(string newData){
+		StatusType loadedStatus = status; // a load is no local change
 		data = newData;
 		LevelLoader.ProcessLevelData(this);
+		status = loadedStatus;
 	}
 	
 	/// <summary>

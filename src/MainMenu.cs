@@ -178,6 +178,7 @@ public class MainMenu : MenuController {
 			if (PlayerPrefs.GetInt("playerPoints", 0) == 0) {
 				GameController.AddToPlayerPoints(100);
 				LevelSelect.Singleton.UnlockBuckets();
+				LevelSelect.Singleton.RefreshSetBuckets();
 				BucketProgressBar.Singleton.Initialize();
 			}
 			

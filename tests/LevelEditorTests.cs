@@ -208,6 +208,10 @@ namespace Tests
 			Transform car = GameObject.Find("/Car").transform, rider = GameObject.Find("/allImmigrants/Immigrant0").transform;
 			Transform platform = GameObject.Find("/Level/elevator(Clone)/platform").transform;
 			Transform squirrel = GameObject.Find("/Level/squirrel(Clone)/squirrel").transform;
+			// the squirrel's piece is moved on before the try
+			Vector3 squirrelPiece = squirrel.parent.position;
+			Do(Mouse(squirrelPiece), "tap", "press", Mouse(squirrelPiece + new Vector3(0f, 0f, 6f)), "release");
+			Assert.NotEqual(squirrelPiece, squirrel.parent.position);
 			TruckCamera follow = Camera.main.GetComponent<TruckCamera>();
 			Vector3 carAt = car.position, riderAt = rider.position, platformAt = platform.position, squirrelAt = squirrel.position, offset = follow.offset;
 			Do("PlayLevel");

@@ -160,6 +160,7 @@ namespace Tests
 			Do("unlockbucket");
 			Assert.Equal(100, PlayerPrefs.GetInt("playerPoints"));
 			Assert.False(LevelSelect.gameBuckets[3].locked);
+			Assert.Equal("Treetops", ListLine(2, 0));
 			Assert.Equal(1, PlayerPrefs.GetInt("medals100Achievement"));
 			Assert.False(ratio.renderer.enabled);
 			// only once: the word checks for 0 points

@@ -207,13 +207,17 @@ namespace Tests
 				Do("startgame", "LevelPortal");
 				Assert.Equal(new[] { "Ramp" }, Lines());
 
-				// the user's own level, listed from the portal, opens in the editor
+				// the user's own level, listed from the portal, opens in the editor; an edit there is kept on this machine
 				Seed("bob", "Hill");
-				StartWith(null, "bob");
+				StartWith(prefs, "bob");
 				Do("startgame", "MyLevels", "edit", "wait 3");
 				Assert.Equal("LevelEditorScene", Application.loadedLevelName);
 				Assert.Equal("Hill", GameController.levelObj.Name);
 				Assert.Equal(3, GameController.levelObj.GroundTiles.Count);
+				Do("SettingsAndSubmission", "type descriptionField steeper", "click Save");
+				StartWith(prefs, "bob");
+				Do("startgame", "MyLevels");
+				Assert.Equal("steeper", Select.SelectedLevelObject.ShortDescription);
 			}
 			finally
 			{

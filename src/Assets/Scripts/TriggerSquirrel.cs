@@ -13,7 +13,7 @@ public class TriggerSquirrel : MonoBehaviour {
 	public float speed = 0.1f;
 	
 	void Awake() {
-		squirrelPosition = squirrel.gameObject.transform.position;
+		squirrelPosition = squirrel.gameObject.transform.localPosition;
 	}
 	
 	void Start() {
@@ -83,7 +83,7 @@ public class TriggerSquirrel : MonoBehaviour {
 		}
 		
 		squirrel.isEnabled = false;
-		squirrel.gameObject.transform.position = squirrelPosition;
+		squirrel.gameObject.transform.localPosition = squirrelPosition;
 	    squirrel.gameObject.renderer.enabled = true;
 	    squirrel.ResetToBeginning();
 		

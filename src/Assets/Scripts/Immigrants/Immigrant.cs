@@ -84,7 +84,7 @@ public class Immigrant : MonoBehaviour
         {
             if (Mathf.Approximately(rb.velocity.sqrMagnitude, 0f))
             {
-                timeAliveAndNotMoving += timeSinceLastUpdate;
+                timeAliveAndNotMoving += updateTime;
                 if (timeAliveAndNotMoving > 3.0F * updateTime)
                     Die();
             }
