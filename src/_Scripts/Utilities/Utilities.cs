@@ -385,11 +385,10 @@ public class Utilities
 		
 		float dif1 = Mathf.Abs(1.333f - ratio);
 		float dif2 = Mathf.Abs(1.777f - ratio);
-		
-		if (dif2 < dif1 && dif2 < Mathf.Abs(1.6f - ratio))
-			return AspectRatios.sixteenByNine;
-		
 		float dif3 = Mathf.Abs(1.6f - ratio);
+		
+		if (dif2 < dif1 && dif2 < dif3)
+			return AspectRatios.sixteenByNine;
 		
 		if (dif3 < dif1)
 			return AspectRatios.sixteenByTen;
