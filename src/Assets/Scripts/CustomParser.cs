@@ -87,15 +87,15 @@ public static class CustomParser {
 		string tempShortDesc = string.Empty;
 		string tempInitialDate = string.Empty;
 		
-		List<MedalObject> tempMedalResults = new List<MedalObject>(5);
+		List<MedalObject> tempMedalResults = new List<MedalObject>(LevelObject.NUM_OF_MEDALS);
 		
-		string tempRating = "N/A";
+		string tempRating = LevelObject.NO_RATING;
 		
 		int tempTypeID = -1;
 		int tempCargo = -1;
 		int tempTime = -1;
 		
-		for (int i = 0; i < 5; i += 1) 
+		for (int i = 0; i < LevelObject.NUM_OF_MEDALS; i += 1) 
 		{
 			tempMedalResults.Add(new MedalObject(i, 0, 0));
 		}

@@ -129,7 +129,7 @@ public class PrimaryController : MonoBehaviour {
 
     private void SetupGuestUser()
     {
-        userObject = new UserObject("0", "Guest");
+        userObject = new UserObject(UserObject.NO_USER_ID, UserObject.GUEST_STR);
     }
 
     public void RefreshLevelLists()
@@ -330,7 +330,7 @@ public class PrimaryController : MonoBehaviour {
     private void ValidateUserComplete(URLLoader sender)
     {
         bool success = false;
-        success = CustomParser.GetSuccessFromXML(((URLLoader)sender).Download.text);
+        success = CustomParser.GetSuccessFromXML(sender.Download.text);
 
         GUIDialogs.Singleton.ShowProgressDialog = false;
         if (success)
@@ -390,7 +390,7 @@ public class PrimaryController : MonoBehaviour {
     private void UsernameExistsCheckComplete(URLLoader sender)
     {
         bool exists = false;
-        exists = CustomParser.GetSuccessFromXML(((URLLoader)sender).Download.text);
+        exists = CustomParser.GetSuccessFromXML(sender.Download.text);
 
         if (exists)
         {
@@ -447,7 +447,7 @@ public class PrimaryController : MonoBehaviour {
     private void UserIDExistsCheckComplete(URLLoader sender)
     {
         bool exists = false;
-        exists = CustomParser.GetSuccessFromXML(((URLLoader)sender).Download.text);
+        exists = CustomParser.GetSuccessFromXML(sender.Download.text);
 
         //Move on to userID validation
         if (exists)
@@ -482,7 +482,7 @@ public class PrimaryController : MonoBehaviour {
                     levelExists = true;
                 }
             }
-            if (!levelExists && localLevel.UserID != "-1")
+            if (!levelExists && localLevel.UserID != UserObject.RANDOM_FRIEND_USER_ID)
             {
                 completeUserLevelList.Add(localLevel);
             }
@@ -1021,7 +1021,7 @@ public class PrimaryController : MonoBehaviour {
 
     public void RateLevel(LevelObject levelObj, int rating)
     {
-        if (levelObj.UserID == "0")
+        if (levelObj.UserID == UserObject.NO_USER_ID)
         {
             GUIDialogs.Singleton.EnableModalDialog("Error!", "The level you're trying to rate does not have a userID associated with it. Please contact the developers.");
             return;
@@ -1140,7 +1140,7 @@ public class PrimaryController : MonoBehaviour {
 
     private void SearchComplete(URLLoader sender)
     {
-        currLevelList = CustomParser.GetLevelsFromXML(sender.Download.text, "-1");
+        currLevelList = CustomParser.GetLevelsFromXML(sender.Download.text, UserObject.RANDOM_FRIEND_USER_ID);
         foreach (LevelObject searchLevel in currLevelList)
         {
             foreach (LevelObject userCompleteLevel in completeUserLevelList)

@@ -50,7 +50,7 @@ public class LevelEditorController : MenuController {
 	/// </summary>
 	public override void DoButtonAction(string action) {
 		
-		if (action.StartsWith("item")) {
+		if (action.StartsWith(TabManager.itemPrefix)) {
 			GameObject prefab = TabManager.singleton.GetPrefab(action);
 			if (prefab != null) {
 				LevelEditor.singleton.SpawnPrefab(prefab);
