@@ -358,10 +358,10 @@ public class GameInput : MonoBehaviour
 		if(GameController.singleton.gameEventsEnabled == false) 
 			return;
 		
-		GameObject rocket2 = GameObject.Find ("/Car/rocket");
-		if(rocket2 != null)
+		GameObject rocketGO = GameObject.Find ("/Car/rocket");
+		if(rocketGO != null)
 		{
-			Rocket rocket = rocket2.GetComponent<Rocket>();
+			Rocket rocket = rocketGO.GetComponent<Rocket>();
 			if(rocket != null)
 			{
 				if( rocket.powerup != null )

@@ -8,7 +8,6 @@ using UnityEngine;
 public class LevelLoader 
 {
   public const string levelsFolderFullPath = "/Resources/Level XMLs/";
-  private static Dictionary<string, int> dr;
   
   public static LevelObject LoadLevelFromResources(string levelName)
   {

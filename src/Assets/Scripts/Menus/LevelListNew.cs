@@ -79,10 +79,10 @@ public class LevelListNew : LevelList
         {
             if (freeBucketItemQuery == null)
                 freeBucketItemQuery = from item in bucketItems where !item.Visible select item;
-            BucketItem item2 = freeBucketItemQuery.FirstOrDefault();
-            if (item2 == null)
-                item2 = CreateBucketItem();
-            return item2;
+            BucketItem result = freeBucketItemQuery.FirstOrDefault();
+            if (result == null)
+                result = CreateBucketItem();
+            return result;
         }
     }
 
@@ -92,10 +92,10 @@ public class LevelListNew : LevelList
         {
             if (freeLevelItemQuery == null)
                 freeLevelItemQuery = from item in levelItems where !item.Visible select item;
-            LevelItem item2 = freeLevelItemQuery.FirstOrDefault();
-            if (item2 == null)
-                item2 = CreateLevelItem();
-            return item2;
+            LevelItem result = freeLevelItemQuery.FirstOrDefault();
+            if (result == null)
+                result = CreateLevelItem();
+            return result;
         }
     }
 
@@ -105,10 +105,10 @@ public class LevelListNew : LevelList
         {
             if (freeLevelSeparatorQuery == null)
                 freeLevelSeparatorQuery = from item in levelSeparators where !item.active select item;
-            GameObject item2 = freeLevelSeparatorQuery.FirstOrDefault();
-            if (item2 == null)
-                item2 = CreateLevelSeparator();
-            return item2;
+            GameObject result = freeLevelSeparatorQuery.FirstOrDefault();
+            if (result == null)
+                result = CreateLevelSeparator();
+            return result;
         }
     }
 
@@ -273,8 +273,8 @@ public class LevelListNew : LevelList
 
     private void CalculateViewportRectangle()
     {
-        var cam2 = Utilities.IsGameLevel ? GameObject.Find("/HUD/HUDCamera").camera : Camera.main;
-        var viewportRect = Utilities.BoundsYZToScreenRect(boundsRenderer.bounds, cam2);
+        var boundsCam = Utilities.IsGameLevel ? GameObject.Find("/HUD/HUDCamera").camera : Camera.main;
+        var viewportRect = Utilities.BoundsYZToScreenRect(boundsRenderer.bounds, boundsCam);
         viewportRect.x = Mathf.Max(0, viewportRect.x);
         viewportRect.y = Screen.height - (viewportRect.y + viewportRect.height);
         this.camera.pixelRect = viewportRect;
