@@ -127,11 +127,11 @@ public class LevelListGUI : LevelList
 			GUI.BeginScrollView(scrollRect, new Vector2(0, scrollPosition), contentRect, false, false);
 		}
 		
-		int selectedLevelIdx;
+		int bucketIdx;
 		int levelIdx = 0;
-		for (selectedLevelIdx = 0; selectedLevelIdx < buckets.Count; selectedLevelIdx++)
+		for (bucketIdx = 0; bucketIdx < buckets.Count; bucketIdx++)
 		{
-			Bucket currentBucket = buckets[selectedLevelIdx];
+			Bucket currentBucket = buckets[bucketIdx];
 			
 			if (currentBucket.drawInLevelList)
 			{
@@ -177,7 +177,7 @@ public class LevelListGUI : LevelList
 					if (pressed && InputEnabled)
 					{
 						selectedRow = levelIdx;
-						levelSelect.ChangeLevel(selectedLevelIdx, levelObjIdx);
+						levelSelect.ChangeLevel(bucketIdx, levelObjIdx);
 						AudioManager.Singleton.Play(clickSound);
 					}
 				}
