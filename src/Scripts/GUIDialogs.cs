@@ -827,7 +827,7 @@ public class GUIDialogs : MonoBehaviour
 	{	
 		LevelObject lo = PrimaryController.Singleton.selectedLevel;
 		
-		if(lo.UserID == "-1")
+		if(lo.UserID == UserObject.RANDOM_FRIEND_USER_ID)
 		{
 			EnableModalDialog(defaultModalDialogLabel, "Level's ID is -1. This is a serious issue, please contact the developers.");
 			return false;
@@ -875,7 +875,7 @@ public class GUIDialogs : MonoBehaviour
 			return false;
 		}
 		
-		if(lo.Medals.Count != 5)
+		if(lo.Medals.Count != LevelObject.NUM_OF_MEDALS)
 		{
 			EnableModalDialog(defaultModalDialogLabel, "The number of medals for this level is not five. Please contact the developers!");
 			return false;

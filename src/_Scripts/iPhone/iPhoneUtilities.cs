@@ -78,7 +78,7 @@ public class iPhoneUtilities : MonoBehaviour
 	{
 		int buttonIndex = int.Parse(message);
 		
-		if (alertType == 0)
+		if (alertType == iPhoneAlerts.ResetGame)
 		{
 			if (buttonIndex == 1 && MainMenu.singleton)
 			{
@@ -111,7 +111,7 @@ public class iPhoneUtilities : MonoBehaviour
 				Debug.Log("Unknown index: " + buttonIndex + " for alert type: " + alertType);
 			}
 		}
-		else if (alertType == 2)
+		else if (alertType == AlertType.GAME_CENTER)
 		{
 			//yes launch game center
 			if (buttonIndex == 1)

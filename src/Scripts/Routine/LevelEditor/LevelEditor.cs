@@ -1251,8 +1251,8 @@ public class LevelEditor : MonoBehaviour
 
         int _numVerticalDashes = Mathf.FloorToInt((float)_verticalBarLength / (float)(_lineHeight + _lineSpaceHeight));
         int _numHorizontalDashes = Mathf.FloorToInt((float)_horizontalBarLength / (float)(_lineHeight + _lineSpaceHeight));
-        int _verticalDashExtra = (int)(_verticalBarLength % _lineHeight);
-        int _horizontalDashExtra = (int)(_horizontalBarLength % _lineHeight);
+        int _verticalDashExtra = _verticalBarLength % _lineHeight;
+        int _horizontalDashExtra = _horizontalBarLength % _lineHeight;
 
         Rect v1 = new Rect(rect.xMin, rect.yMin + _cornerSize + _lineSpaceHeight + _verticalDashExtra / 2f, 1, _lineHeight);
         v1.y -= yOffset;

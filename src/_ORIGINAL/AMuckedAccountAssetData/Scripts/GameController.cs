@@ -303,9 +303,9 @@ public class GameController : MenuController {
         }
 		else if(action.Contains("medal:"))
 		{
-			int length = action.IndexOf(':') + 1;
+			int startIndex = action.IndexOf(':') + 1;
 
-			int option = int.Parse(action.Substring(length, action.Length - length));
+			int option = int.Parse(action.Substring(startIndex, action.Length - startIndex));
 			if(LevelSelect.Singleton.ShowMedalData(option))
 			{// medal selected - play sound
 				AudioManager.Singleton.Play(clickClip);
